@@ -1,0 +1,9 @@
+namespace Engine
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class BonusMachine
+	{
+    }
+}

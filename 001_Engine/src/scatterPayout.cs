@@ -1,0 +1,20 @@
+namespace Engine {
+	public class ScatterPayout : Payout {
+		/// <summary>
+		/// Counts reels containing the symbol at least once, ignoring wilds; the count must equal
+		/// Count exactly.
+		/// </summary>
+		public bool ScatterMatches(MachineSymbols symbols) {
+			int Matches = 0;
+			foreach (ReelSymbols group in symbols) {
+				ReelSymbols thisGroup = group;
+
+				Symbol foundSymbol = thisGroup.Find(s => s.Name == Symbol.Name);
+				if (foundSymbol != null) {
+					Matches++;
+				}
+			}
+			return Matches == Count;
+		}
+	}
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Security.Cryptography;
+using UnityEngine;
+
+/// <summary>
+/// Holds utility functions typically found in other languages
+/// </summary>
+class Util
+{
+    /// <summary>
+    /// Controls whether CreditFormat prints two decimal places; ShowDecimals leaves them on.
+    /// </summary>
+    public enum DecimalFormat
+    {
+        NoDecimals,
+        OptionalDecimals,
+        NoDecimalsOverMillion,
+        ShowDecimals
+    }
+
+    public Util()
+    {
+
+    }
+
+    //Converts 1000 to 1,000.  Can round to 1K if necessary.
+    public static string CreditFormat(double value, bool roundToThousands, bool roundToMillions, DecimalFormat decimals)
+    {
+        string tempMod = string.Empty;
+
+        // Only values strictly above the threshold are scaled, so exactly 1000000 stays
+        // "1,000,000" rather than "1M", and 1500000 becomes "1.50M" when decimals are shown.
+        if (roundToMillions && value > 1000000)
+        {
+            tempMod = "M";
+            value = value / 1000000;
+        }
+        else if (roundToThousands && value > 1000)
+        {
+            tempMod = "K";
+            value = value / 1000;
+        }
+
+        bool showDecimal = true;
+        switch (decimals)
+        {
+            case DecimalFormat.NoDecimals:
+                showDecimal = false;
+                break;
+            case DecimalFormat.NoDecimalsOverMillion:
+                // Compared after any M/K scaling, so a value already divided to "1.5" never drops
+                // its decimals here.
+                if (value > 1000000)
+                {
+                    showDecimal = false;
+                }
+                break;
+            case DecimalFormat.OptionalDecimals:
+                // Whole numbers print without ".00", for example 2000 with roundToThousands gives
+                // "2K" while 2500 gives "2.50K".
+                if ((value % 1) == 0)
+                {
+                    showDecimal = false;
+                }
+                break;
+        }
+
+        if (!showDecimal)
+        {
+            return string.Format("{0:#,###0}{1}", value, tempMod);
+        }
+        return string.Format("{0:#,###0.00}{1}", value, tempMod);
+    }
+
+    #region Timezone Functions
+
+    public static DateTime? ToPST(DateTime? utc)
+    {
+        if (utc.HasValue)
+        {
+            return ToPST(utc.Value);
+        }
+
+        return null;
+    }
+
+    public static DateTime ToPST(DateTime utc)
+    {
+        // A fixed seven-hour offset with no daylight-saving rule, so winter times come out one
+        // hour early.
+        const int offset = 7;
+
+        return utc.Subtract(TimeSpan.FromHours(offset));
+    }
+
+    public static DateTime PSTNow()
+    {
+        const int offset = 7;
+
+        return DateTime.UtcNow.Subtract(TimeSpan.FromHours(offset));
+    }
+
+    public static DateTime Now()
+    {
+        return DateTime.Now;
+    }
+
+    public static DateTime ConvertToLocal(DateTime utc)
+    {
+        // Forces the kind to Utc so ToLocalTime always converts, even when the caller passed an
+        // Unspecified value.
+        DateTime inputTime = DateTime.SpecifyKind(utc, DateTimeKind.Utc);
+        return inputTime.ToLocalTime();
+    }
+
+    #endregion
+
+}
