@@ -320,9 +320,7 @@ namespace Engine
             {
                 for (var i = 0; i < ReelCount; i++)
                 {
-                    // The name check is made on column i*3+1, which is the lucky-weight column,
-                    // not on the name column.
-                    if (excelReader.GetInt32(i*3) > 0 && !string.IsNullOrEmpty(excelReader.GetString(i*3 + 1)))
+                    if (excelReader.GetInt32(i*3) > 0 && !string.IsNullOrEmpty(excelReader.GetString(i*3 + 2)))
                     {
                         var baseWeight = excelReader.GetInt32(i*3);
                         var luckyWeight = excelReader.GetInt32(i*3 + 1);

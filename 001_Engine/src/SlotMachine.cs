@@ -130,13 +130,11 @@ namespace Engine {
                 i = i + 1;
             }
 
-            List<Buff> stickyBuffsToAdd = null;
-            // Each TryAdd call overwrites stickyBuffsToAdd, so only the last call's list can be
-            // rolled back on a retry.
+            List<Buff> stickyBuffsToAdd = new List<Buff>();
             if (!string.IsNullOrEmpty(Config.StickyPattern) && config.StickyPattern == "Wilds") {
                 for (int x = 0; x < VisibleSymbols.Count; x++) {
                     for (int y = 0; y < VisibleSymbols[x].Count; y++) {
-                        stickyBuffsToAdd = user.BuffManager.TryAddStickyWild(x, y, VisibleSymbols[x][y], config.Name, config.BetResource);
+                        stickyBuffsToAdd.AddRange(user.BuffManager.TryAddStickyWild(x, y, VisibleSymbols[x][y], config.Name, config.BetResource));
                     }
                 }
             }
@@ -150,7 +148,7 @@ namespace Engine {
                 }
                 for (int x = 0; x < VisibleSymbols.Count; x++) {
                     for (int y = 0; y < VisibleSymbols[x].Count; y++) {
-                        stickyBuffsToAdd = user.BuffManager.TryAddMeltingStickyWild(x, y, VisibleSymbols[x][y], numSpins, config.Name, config.BetResource, VisibleSymbols[x].Count);
+                        stickyBuffsToAdd.AddRange(user.BuffManager.TryAddMeltingStickyWild(x, y, VisibleSymbols[x][y], numSpins, config.Name, config.BetResource, VisibleSymbols[x].Count));
                     }
                 }
             }
@@ -198,13 +196,12 @@ namespace Engine {
             results.SpinExp = user.Level.ExpSpinMultiplier * bet * expMultiplier;
             if (expMultiplier < 1) expMultiplier = 1;
             user.UpdateResource(new Resource() { Name = "Exp", Count = user.Level.ExpSpinMultiplier * bet * expMultiplier});
-            foreach (var win in spin.AllWinnings()) {
+            List<Resource> allWinnings = spin.AllWinnings();
+            foreach (var win in allWinnings) {
                 if (win.Name == "Exp") win.Count *= expMultiplier;
             }
-            user.UpdateResources(spin.AllWinnings());
-            // DrainWinPoints gets a fresh AllWinnings list, whose Exp entries are unscaled because
-            // the doubled counts were made on a separate list.
-            user.DrainWinPoints(spin.AllWinnings());
+            user.UpdateResources(allWinnings);
+            user.DrainWinPoints(allWinnings);
             return spin;
         }
         /// <summary>
@@ -322,7 +319,14 @@ namespace Engine {
                 if (curPayout is ScatterPayout) {
                     ScatterPayout scatterPayout = curPayout as ScatterPayout;
                     if (scatterPayout.ScatterMatches(visibleSymbols)) {
-                        opts.Winnings.Add(new WinningScatter { Payout = curPayout });
+                        // Matches holds every cell showing the scatter symbol, as (reel, row).
+                        var matches = new List<Vector2>();
+                        for (int x = 0; x < visibleSymbols.Count; x++) {
+                            for (int y = 0; y < visibleSymbols[x].Count; y++) {
+                                if (visibleSymbols[x][y].Name == scatterPayout.Symbol.Name) matches.Add(new Vector2(x, y));
+                            }
+                        }
+                        opts.Winnings.Add(new WinningScatter { Payout = curPayout, Matches = matches });
                     }
                 }
                 else if (curPayout is IndependantScatterPayout) {
@@ -407,7 +411,7 @@ namespace Engine {
         /// <summary>
         /// Returns 0 when no resource has the given name.
         /// </summary>
-        public static double SumResource(List<Resource> resources, string name) {
+        public static double SumResource(this List<Resource> resources, string name) {
             double total = 0;
             foreach(Resource resource in resources) {
                 if (resource.Name == name) {

@@ -61,7 +61,7 @@ namespace Engine
                     else
                     {
                         // Other claims of this gift name within 22 hours of this click count
-                        // toward the limit. Two such claims block a third.
+                        // toward the limit. dailyLimit such claims block another.
                         if ((clickTime - received.ClickTime).TotalHours < 22)
                             matches++;
                     }
@@ -69,7 +69,7 @@ namespace Engine
             }
 
             // check if we have reached our daily gift limit
-            if (matches >= 2)
+            if (matches >= dailyLimit)
             {
                 FailType = TangoGiftStatus.FriendDailyLimitHit;
                 return false;

@@ -250,7 +250,7 @@ public class StartHiLoState : BonusState
         (View as HiLoBonusView).Init((Machine as HiLoBonusMachine).GetRewards(User.BetAmount));
         User.GetResource("Bonus").Count = 0;
         User.GetResource("EndBonus").Count = 0;
-        (Machine as HiLoBonusMachine).GetNextValue(0, HiLoChoice.None, HiLoNextFilter.None, out CurValue);
+        (Machine as HiLoBonusMachine).GetNextValue(0, HiLoChoice.None, HiLoNextFilter.Random, out CurValue);
         (View as HiLoBonusView).DisplayValue(CurValue, true, true);
         (View as HiLoBonusView).OnDisplayCompleted += StartHiLoState_DisplayCompleted;
         (View as HiLoBonusView).SetButtonState(false, false, false, false);
@@ -291,7 +291,7 @@ public class ChoicesHiLoState : BonusState
 
     void ChoicesHiLoState_OnHiLoChoice(HiLoChoice choice)
     {
-        (View as HiLoBonusView).SetButtonState(false, false, choice == HiLoChoice.High, choice == HiLoChoice.Low);
+        (View as HiLoBonusView).SetButtonState(false, false, choice == HiLoChoice.Hi, choice == HiLoChoice.Low);
         StateMachine.TransitionTo(new ResultHiLoState(CurValue, choice, StepCount, TotalSteps));
     }
 
@@ -319,19 +319,19 @@ public class ResultHiLoState : BonusState
 
     public override void EnterState()
     {
-        // The final step uses RepeatWin and the one before it GuaranteeWin; with TotalSteps 5,
-        // step index 3 reaches the last pick and index 2 the one before.
+        // The last pick always fails and the one before it draws a centered card (4-12) for a
+        // logical guess, so Fail has cards on both sides; with TotalSteps 5, index 4 and index 3.
         if (StepCount + 1 == TotalSteps)
         {
-            Success = (Machine as HiLoBonusMachine).GetNextValue(CurValue, Choice, HiLoNextFilter.RepeatWin, out CurValue);
+            Success = (Machine as HiLoBonusMachine).GetNextValue(CurValue, Choice, HiLoNextFilter.Fail, out CurValue);
         }
         else if (StepCount + 1 == TotalSteps - 1)
         {
-            Success = (Machine as HiLoBonusMachine).GetNextValue(CurValue, Choice, HiLoNextFilter.GuaranteeWin, out CurValue);
+            Success = (Machine as HiLoBonusMachine).GetNextValue(CurValue, Choice, HiLoNextFilter.LogicalOnlyCentered, out CurValue);
         }
         else
         {
-            Success = (Machine as HiLoBonusMachine).GetNextValue(CurValue, Choice, HiLoNextFilter.Normal, out CurValue);
+            Success = (Machine as HiLoBonusMachine).GetNextValue(CurValue, Choice, HiLoNextFilter.LogicalOrRandom, out CurValue);
         }
 
         (View as HiLoBonusView).DisplayValue(CurValue, false, Success);

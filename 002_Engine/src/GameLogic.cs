@@ -454,7 +454,7 @@ public class GameLogic : MonoBehaviour
     /// <param name="target">Target.</param>
     /// <param name="type">Transition type.</param>
     /// <param name="dialog">Dialog.</param>
-    public void Transition(TransitionTarget target, TransitionType type, TransitionDialog dialog) {
+    public void Transition(TransitionTarget target, TransitionType type, TransitionDialog dialog = null) {
 
         // Stops camera tweens such as a running shake, so they cannot move the camera while the
         // transition is underway.

@@ -32,13 +32,13 @@ public class GiftDialog : MonoBehaviour {
 		case TangoGiftStatus.Expired:
 			Text.text = "Sorry, this gift has expired.";
 			break;
-		case TangoGiftStatus.BlockedByOutgoingLimits:
+		case TangoGiftStatus.FriendDailyLimitHit:
 			Text.text = "Sorry, you have hit your limit of gifts from this friend today (2). Try again tomorrow.";
 			break;
-		case TangoGiftStatus.BlockedByIncomingLimits:
+		case TangoGiftStatus.GlobalDailyLimitHit:
 			Text.text = "Sorry, you have hit the daily limit for gifts collected (10). Try again tomorrow.";
 			break;
-		case TangoGiftStatus.NotAFriend:
+		case TangoGiftStatus.NotFriend:
 			Text.text = "Sorry, you have attempted to redeem a gift from someone who is not your Tango Friend.";
 			break;
 		}

@@ -84,7 +84,7 @@ public class HiLoBonusView : ScreenBehavior, IBonusView, IHiLoBonusView
   {
     if (this.OnHiLoChoice != null)
     {
-      this.OnHiLoChoice(HiLoChoice.High);
+      this.OnHiLoChoice(HiLoChoice.Hi);
     }
   }
 

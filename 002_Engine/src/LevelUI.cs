@@ -57,7 +57,7 @@ public class LevelUI : MonoBehaviour {
 		DiamondAlpha = 0;
 	}
 
-	public void StartAnimation(double newExp, float delay)
+	public void StartAnimation(double newExp, float delay = 0f)
 	{
         // The value is compared again after clamping below, because a clamped target can still
         // equal the current Exp.

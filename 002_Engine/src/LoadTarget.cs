@@ -1,7 +1,6 @@
 using Engine;
 using Facebook;
 using UnityEngine;
-using Engine.API;
 
 
 public class LoadTarget : MonoBehaviour {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Engine;
-using Engine.API;
 using Holoville.HOTween;
 
 public class LobbyLoaderLogic : MonoBehaviour

@@ -5,9 +5,8 @@ using System.Linq;
 using UnityEngine;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
-using Com.Tapjoy;
+using Holoville.HOTween.Plugins.Core;
 using System.IO;
-using Currency4thewin;
 using Engine;
 
 public class LobbyLogic : MonoBehaviour

@@ -138,7 +138,7 @@ public class SlotMachineView : ScreenBehavior
 			matchedTimerEntries.Clear();
 		}
 
-		if (DragModeEnabled == true && GameLogic.UI.Modal == GameUI.ModalView.None)
+		if (DragModeEnabled == true && GameLogic.UI.Modal == ModalMode.Off)
 		{
 			bool released = false;
 			bool pressed = false;
@@ -648,7 +648,7 @@ public class SlotMachineView : ScreenBehavior
 		
 			FocusSymbols(activeMask, FocusLevel.FlashAnimation);
 			
-			if ((anim as AllWinningLinesAnimations).BigWin != BigWinType.None)
+			if ((anim as AllWinningLinesAnimations).BigWin != BigWinType.Not)
 			{
 				GameLogic.UI.ShowBoardWin((anim as AllWinningLinesAnimations).Reward, 
 					anim.Duration,
@@ -1095,16 +1095,6 @@ public class SlotMachineView : ScreenBehavior
 		}
 	}
 
-	public class TimerEntry
-	{
-		public Action Callback;
-		public float Time;
-		/// <summary>
-		/// Cleared by the caller to cancel the entry. Update removes it without calling it.
-		/// </summary>
-		public bool Valid = true;
-	}
-
 	#region Trail Snapshot
 
 	public GameObject TakeSnapshot(Camera cam)
@@ -1237,20 +1227,4 @@ public class SlotMachineView : ScreenBehavior
 			SlotsAudioManager.Instance.Play(Resources.Load("Audio/CloudReveal") as AudioClip, 0.25f, 0, -1);
 		}
 	}
-}
-
-
-public class BetChangedEventArgs : EventArgs
-{
-	public float BetValue { get; set; }
-}
-
-public class ReelTouchedEventArgs : EventArgs
-{
-	public int ReelIndex { get; set; }
-}
-
-public class SpinCompleteEventArgs : EventArgs
-{
-	public int ReelIndex { get; set; }
 }

@@ -157,11 +157,11 @@ public class TangoManager : MonoBehaviour
                 {
                     if(friend_results["Friends"][i]["SupportedPlatforms"][j].ToString().Contains("IOS"))
                     {
-                        platforms.Add(TangoPlatforms.IOS);
+                        platforms.Add(TangoPlatforms.iOS);
                     }
                     else if(friend_results["Friends"][i]["SupportedPlatforms"][j].ToString().Contains("ANDROID"))
                     {
-                        platforms.Add(TangoPlatforms.ANDROID);
+                        platforms.Add(TangoPlatforms.Android);
                     }
                 }
 
@@ -245,7 +245,7 @@ public class TangoManager : MonoBehaviour
 
         List<TangoFriend> CanSendInvite = new List<TangoFriend>();
         foreach(TangoFriend friend in UserManager.Instance.User.TangoFriends.Values) {
-            if(UserManager.Instance.GetExperiment("TangoAndroidOnly") == 1 && !friend.Platforms.Contains(TangoPlatforms.ANDROID)) {
+            if(UserManager.Instance.GetExperiment("TangoAndroidOnly") == 1 && !friend.Platforms.Contains(TangoPlatforms.Android)) {
                 continue;
             }
             if(friend.IsFriend && CanSendInviteTo(friend)) {
@@ -301,7 +301,7 @@ public class TangoManager : MonoBehaviour
 
         List<TangoFriend> CanSendGift = new List<TangoFriend>();
         foreach(TangoFriend friend in UserManager.Instance.User.TangoFriends.Values) {
-            if(UserManager.Instance.GetExperiment("TangoAndroidOnly") == 1 && !friend.Platforms.Contains(TangoPlatforms.ANDROID)) {
+            if(UserManager.Instance.GetExperiment("TangoAndroidOnly") == 1 && !friend.Platforms.Contains(TangoPlatforms.Android)) {
                 continue;
             }
             if(CanSendGiftTo(friend, giftName)) {
@@ -430,7 +430,7 @@ public class TangoManager : MonoBehaviour
                 return true;
             }
         } else {
-            FailType = TangoGiftStatus.UNKNOWN_FAIL;
+            FailType = TangoGiftStatus.NotFriend;
         }
 
         return false;

@@ -859,7 +859,7 @@ public class UserManager
                                     // is incremented only when a gift is granted.
                                     if (User.GetResource("TangoGiftReceived").Count >= 10)
                                     {
-                                        status = TangoGiftStatus.CapReached;
+                                        status = TangoGiftStatus.GlobalDailyLimitHit;
 
                                         if (OnGiftLinkFailed != null)
                                             OnGiftLinkFailed(status);

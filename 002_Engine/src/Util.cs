@@ -24,7 +24,7 @@ class Util
     }
 
     //Converts 1000 to 1,000.  Can round to 1K if necessary.
-    public static string CreditFormat(double value, bool roundToThousands, bool roundToMillions, DecimalFormat decimals)
+    public static string CreditFormat(double value, bool roundToThousands = false, bool roundToMillions = false, DecimalFormat decimalFormat = DecimalFormat.OptionalDecimals)
     {
         string tempMod = string.Empty;
 
@@ -42,7 +42,7 @@ class Util
         }
 
         bool showDecimal = true;
-        switch (decimals)
+        switch (decimalFormat)
         {
             case DecimalFormat.NoDecimals:
                 showDecimal = false;

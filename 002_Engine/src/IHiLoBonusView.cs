@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the Hi-Lo bonus screen; its members are reached through HiLoBonusView itself.
+/// </summary>
+public interface IHiLoBonusView
+{
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// The screen GameLogic.Transition switches to.
+/// </summary>
+public enum TransitionTarget
+{
+    MainSlot,
+    Bonus,
+    FreeSpinSlot,
+    Double
+}
