@@ -1,4 +1,5 @@
-// Stand-in for Unity (UnityEngine.Debug): writes the game's log lines to standard error.
+// Stand-in for Unity (UnityEngine.Debug): writes the game's log lines to standard error (and to
+// StandIns.Player.Log, which the host and tests may read).
 using System;
 
 namespace UnityEngine
@@ -7,7 +8,12 @@ namespace UnityEngine
     {
         public static void Log(object message)
         {
-            Console.Error.WriteLine(message);
+            StandIns.Player.WriteLog(message == null ? "Null" : message.ToString());
+        }
+
+        public static void LogError(object message)
+        {
+            StandIns.Player.WriteLog("Error: " + (message == null ? "Null" : message.ToString()));
         }
     }
 }

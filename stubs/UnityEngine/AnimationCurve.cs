@@ -1,0 +1,7 @@
+// Stand-in for Unity (UnityEngine.AnimationCurve): only named as a parameter type (PlugDouble); holds nothing.
+namespace UnityEngine
+{
+    public class AnimationCurve
+    {
+    }
+}

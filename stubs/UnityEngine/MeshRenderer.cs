@@ -1,0 +1,7 @@
+// Stand-in for Unity (UnityEngine.MeshRenderer): a Renderer (data only).
+namespace UnityEngine
+{
+    public class MeshRenderer : Renderer
+    {
+    }
+}
