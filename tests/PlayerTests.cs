@@ -60,7 +60,7 @@ public class PlayerTests
         var config = new BundleConfig(Workbooks.Res("Bundles"));
         var remote = config.GetBundle("Himalayas");
         Assert.Equal("Remote", remote.LoadType);
-        Assert.Equal("https://s3-us-west-1.amazonaws.com/studio-bucket/KingsFortune/Bundles/1.11.0/Android/Himalayas.unity3d", remote.GetURL("Android/", "1.11.0/"));
+        Assert.Equal("https://cdn.example/slots/Bundles/1.11.0/Android/Himalayas.unity3d", remote.GetURL("Android/", "1.11.0/"));
         Assert.Null(config.GetBundle("Lobby"));
         Assert.Equal(200, config.GetGift("TangoGift").Count);
         Assert.Same(config.GetGift("Default"), config.GetGift("someGesture"));
