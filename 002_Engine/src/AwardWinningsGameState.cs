@@ -360,8 +360,8 @@ public class AwardWinningsGameState : SlotsGameState
 			
 			// Win as a multiple of the bet, e.g. 500 credits on a 50 bet gives 10.
 			double normalizedMultiplier = (credits / LastSpin.BetAmount);
-			UserManager.Instance.SetQuestResource("Single_Spin_Multiplier", normalizedMultiplier);
-			UserManager.Instance.SetQuestResource("Single_Spin_Absolute", credits);
+			UserManager.Instance.SetQuestResource("Single_Spin_Multiplier", normalizedMultiplier, false);
+			UserManager.Instance.SetQuestResource("Single_Spin_Absolute", credits, false);
 			UserManager.Instance.SetQuestResource(SlotMachine.Config.Name + "_Credits_Earned", credits, true);
 			
 			// Any post bonus videos should go here
@@ -406,7 +406,7 @@ public class AwardWinningsGameState : SlotsGameState
 		{
 			// A win or loss sets the opposite streak counter back to 0.
 			UserManager.Instance.SetQuestResource("Concurrent_Win", 1, true);
-			UserManager.Instance.SetQuestResource("Concurrent_Loss", 0);
+			UserManager.Instance.SetQuestResource("Concurrent_Loss", 0, false);
 			
 			if(!(this.StateMachine is AutoSpinSlotsStateMachine))
 			{
@@ -418,11 +418,11 @@ public class AwardWinningsGameState : SlotsGameState
 		else
 		{
 			UserManager.Instance.SetQuestResource("Concurrent_Loss", 1, true);
-			UserManager.Instance.SetQuestResource("Concurrent_Win", 0);
+			UserManager.Instance.SetQuestResource("Concurrent_Win", 0, false);
 		}
 		
 		// Track the remaining non wincredit exp for FTUE win events.
-		UserManager.Instance.SetQuestResource("Single_Spin_Diamonds", expTotal);
+		UserManager.Instance.SetQuestResource("Single_Spin_Diamonds", expTotal, false);
 		
 		return ret;
 	}

@@ -61,7 +61,7 @@ public class SlotLoader : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            Application.LoadLevel("Lobby");
+            Application.LoadLevel("LobbyLoader");
         }
 
     }
@@ -94,9 +94,7 @@ public class SlotLoader : MonoBehaviour
 
         Debug.Log("Downloading: " + target.MachineName);
 
-        // yield return null only pauses one frame; execution then continues and dereferences the
-        // null bundle.
-        if (bundle == null) { Application.LoadLevel("Lobby"); yield return null; }
+        if (bundle == null) { Application.LoadLevel("LobbyLoader"); yield break; }
 
         string platformFolder = "Android" + "/";
 

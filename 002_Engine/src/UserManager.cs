@@ -90,8 +90,8 @@ public class UserManager
             Debug.Log (Application.persistentDataPath);
             User = LoadUser();
             
-			// LoadUser throws rather than returning null when every source fails, so this branch
-			// runs only if a file deserializes to null. A throw skips NewUser and falls to the
+			// LoadUser returns null when there is no save yet (a first start) or a file deserializes
+			// to null. When every source fails it throws, which skips NewUser and falls to the
 			// outer catch with User still null.
 			if (User == null)
 				NewUser();
@@ -166,9 +166,7 @@ public class UserManager
 		{
             Serialization.UnitySerializer.Verbose = true;
 			data = UnitySerializer.DeserializeFromFiles<Engine.User> (DATA_FILES);
-			// Runs while User is still null, because User is assigned only after LoadUser returns,
-			// so the User != null check in miniLoad skips the mini file on this path.
-			miniLoad ();
+			User = data; miniLoad ();
             return data;
 		}
         catch (Exception ex)
@@ -179,7 +177,7 @@ public class UserManager
         try
         {
             data = UnitySerializer.DeserializeFromFiles<Engine.User> (DATA_FILES);
-            miniLoad();
+            User = data; miniLoad();
             return data;
         }
         catch (Exception ex)
@@ -194,7 +192,7 @@ public class UserManager
             if(data != null)
             {
                 StatsManager.Instance.QuickEvent("Blob_Load_Backup_Success", true);
-                miniLoad();
+                User = data; miniLoad();
                 return data;
             }
         }

@@ -8,7 +8,7 @@ namespace UnityEngine
         public float z;
         public float w;
 
-        internal Vector4(float x, float y, float z, float w)
+        public Vector4(float x, float y, float z, float w)
         {
             this.x = x;
             this.y = y;

@@ -6,11 +6,24 @@ namespace StandIns
 {
     public static class Tk2d
     {
-        /// <summary>Clicks the item as a touch would: raises its OnClick when the item is enabled and
-        /// its GameObject active in the hierarchy. Returns whether it was raised.</summary>
+        /// <summary>Clicks the item as a tap would: Hold then Release. Returns whether it was pressed.</summary>
         public static bool Click(tk2dUIItem item)
         {
-            return item.Click();
+            return item.Down() && item.Up();
+        }
+
+        /// <summary>A finger goes down on the item: raises OnDown when the item is enabled and its
+        /// GameObject active in the hierarchy. Returns whether it was raised.</summary>
+        public static bool Hold(tk2dUIItem item)
+        {
+            return item.Down();
+        }
+
+        /// <summary>The finger lifts from the item: raises OnUp, then OnClick, when the item is still
+        /// enabled and active. Returns whether they were raised.</summary>
+        public static bool Release(tk2dUIItem item)
+        {
+            return item.Up();
         }
 
         /// <summary>The text a text mesh shows.</summary>

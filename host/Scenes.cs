@@ -1,0 +1,171 @@
+// The scenes the game loads, built from its own components: PreLobby (first, with the persistent UI
+// root), LobbyLoader, Lobby1 and Lobby2 (a map card per machine of the bundle config), Slot.
+using System.Collections.Generic;
+using System.Linq;
+using Engine;
+using StandIns;
+using UnityEngine;
+
+static class Scenes
+{
+    /// <summary>Machines per lobby: the first this many of the bundle config on Lobby1, the rest on Lobby2.</summary>
+    const int FirstLobbyCards = 4;
+
+    public static void Register()
+    {
+        Player.RegisterScene("PreLobby", Make.Scene(PreLobby));
+        Player.RegisterScene("LobbyLoader", Make.Scene(() => Make.Child<LobbyLoaderLogic>(null, "LobbyLoader")));
+        Player.RegisterScene("Lobby1", Make.Scene(() => Lobby(1)));
+        Player.RegisterScene("Lobby2", Make.Scene(() => Lobby(2)));
+        Player.RegisterScene("Slot", Make.Scene(() => Make.Child<SlotLoader>(null, "SlotLoader")));
+    }
+
+    static void PreLobby()
+    {
+        Make.Child<PreLobbyLogic>(null, "PreLobby");
+        GameObject root = Make.Obj("UI");
+        Make.Add<PersistObject>(root);
+
+        // the machine's HUD hangs under the UI camera, which the lobby switches off
+        GameObject cam = Make.Obj("Camera", root);
+        UILogic ui = Make.Add<UILogic>(root, cam);
+        ui.Camera = Make.Add<Camera>(cam);
+        Make.Add<tk2dCamera>(cam);
+        ui.FlipCamera = Make.Child<Camera>(root, "FlipCamera");
+
+        GameObject slotUI = Make.Obj("SlotUI", cam);
+        ui.SlotUI = new[] { slotUI };
+        tk2dUIItem spin = Make.Child<tk2dUIItem>(slotUI, "SpinButton");
+        spin.OnDown += ui.UISpin_Down;
+        spin.OnUp += ui.UISpin_Up;
+        ui.SpinButtonArt = spin.GetComponent<tk2dSprite>();
+        ui.SpinButtonText = spin.GetComponentInChildren<tk2dTextMesh>();
+        Make.Button(slotUI, "BetUpButton", ui.UIAddBet);
+        Make.Button(slotUI, "BetDownButton", ui.UISubBet);
+        Make.Button(slotUI, "MenuButton", ui.UIMenu);
+        ui.BetDisplay = Make.Child<tk2dTextMesh>(slotUI, "BetDisplay");
+        ui.NotifDisplay = Make.Child<tk2dTextMesh>(slotUI, "NotifDisplay");
+        ui.QuestButton = Make.Child<tk2dUIItem>(slotUI, "QuestButton");
+        ui.DoubleOrNothingButton = Make.Child<tk2dUIItem>(slotUI, "DoubleOrNothingButton");
+        ui.WatchToEarnButton = Make.Child<tk2dUIItem>(slotUI, "WatchToEarnButton", false);
+        ui.MoreGamesButton = Make.Child<tk2dUIItem>(slotUI, "MoreGamesButton");
+        Make.Add<MoreGamesButton>(ui.MoreGamesButton.gameObject).Placement = "MoreGames";
+
+        ui.TransitionDialog = Make.Obj("TransitionDialog", cam, false);
+        Make.Button(ui.TransitionDialog, "TransitionButton", ui.UITransitionConfirm);
+        ui.FreeSpinSummaryDialog = Make.Obj("FreeSpinSummaryDialog", cam, false);
+        Make.Child<tk2dTextMesh>(ui.FreeSpinSummaryDialog, "Text");
+        ui.BetReminderDialog = Make.Obj("BetReminderDialog", cam, false);
+        ui.BetReminderAmount = Make.Child<tk2dTextMesh>(ui.BetReminderDialog, "BetReminderAmount");
+        ui.LevelUpDialog = Make.Child<LevelUpDialog>(cam, "LevelUpDialog", false);
+        ui.MenuDialog = Make.Child<MenuDialog>(cam, "MenuDialog", false);
+        ui.OutOfCreditsDialog = Make.Child<OutOfCreditsDialog>(cam, "OutOfCreditsDialog", false);
+        ui.BigWin = Make.Child<BigWin>(cam, "BigWin", false);
+        ui.LevelUI = Make.Child<LevelUI>(cam, "LevelUI");
+        ui.SpinDooberEmitter = Emitter(cam, "SpinDooberEmitter", ui.LevelUI.Diamonds = Make.Obj("Diamonds", ui.LevelUI.gameObject));
+
+        // dialogs the lobby opens too: on the root, which stays active
+        ui.PurchaseDialog = Make.Child<PurchaseDialog>(root, "PurchaseDialog");
+        ui.PurchaseDialog.Content = Make.Obj("Content", ui.PurchaseDialog.gameObject, false);
+        ui.PurchaseDialog.Rows = new PurchaseButton[5];
+        for (int i = 0; i < ui.PurchaseDialog.Rows.Length; i++)
+        {
+            ui.PurchaseDialog.Rows[i] = Make.Child<PurchaseButton>(ui.PurchaseDialog.Content, "Row" + i);
+            Make.Add<tk2dUIItem>(ui.PurchaseDialog.Rows[i].gameObject);
+        }
+        ui.PurchaseDialog.FailedNotice = Make.Obj("FailedNotice", ui.PurchaseDialog.Content);
+        ui.PurchaseDialog.SupportButton = Make.Child<tk2dUIItem>(ui.PurchaseDialog.FailedNotice, "SupportButton");
+        ui.PurchaseDialog.BuyButton = Make.Child<tk2dUIItem>(ui.PurchaseDialog.Content, "BuyButton");
+        ui.PurchaseDialog.CloseButton = Make.Child<tk2dUIItem>(ui.PurchaseDialog.Content, "CloseButton");
+        ui.QuestDialog = Make.Child<QuestDialog>(root, "QuestDialog");
+        ui.QuestDialog.RowHeight = 60;
+        ui.QuestDialog.RowPrefab = Make.Prefab(() =>
+        {
+            GameObject row = Make.Obj("QuestRow");
+            Make.Many<tk2dTextMesh>(row, "Text", 3);
+            return row;
+        });
+        ui.QuestCompleteDialog = Make.Child<QuestCompleteDialog>(root, "QuestCompleteDialog");
+        ui.RateAppFlow = Make.Child<RateAppFlow>(root, "RateAppFlow");
+        ui.RateAppFlow.MinWinMultiplier = 10;
+        ui.WatchToEarnDialog = Make.Child<WatchToEarnDialog>(root, "WatchToEarnDialog");
+        ui.RedeemedCreditsDialog = Make.Child<RedeemedCreditsDialog>(root, "RedeemedCreditsDialog");
+        ui.GiftDialog = Make.Child<GiftDialog>(root, "GiftDialog", false);
+
+        // the Tango SDK answers the object by its name
+        TangoManager tango = Make.Child<TangoManager>(root, "TangoManager");
+        tango.GiftDialog = ui.GiftDialog;
+        tango.TangoAuthDialog = Make.Child<TangoAuthDialog>(root, "TangoAuthDialog", false);
+        tango.MFSDialog = Make.Child<MFSDialog>(root, "MFSDialog", false);
+        tango.MFSDialog.RowPrefab = Make.Prefab<MFSRow>("MFSRow", row => Make.Add<tk2dUIItem>(row.gameObject));
+    }
+
+    static DooberEmitter Emitter(GameObject parent, string name, GameObject target)
+    {
+        DooberEmitter emitter = Make.Child<DooberEmitter>(parent, name);
+        emitter.Target = target;
+        emitter.DooberPrefab = Doober;
+        return emitter;
+    }
+
+    static GameObject doober;
+
+    /// <summary>The flying coin or diamond (art blank).</summary>
+    public static GameObject Doober
+    {
+        get { return doober ?? (doober = Make.Prefab(() => Make.Obj("Doober"))); }
+    }
+
+    static void Lobby(int number)
+    {
+        GameObject root = Make.Obj("Lobby");
+        LobbyLogic lobby = Make.Add<LobbyLogic>(root, null, number == 1 ? "LastLobbyButton" : "NextLobbyButton");
+        lobby.LevelUI = Make.Child<LobbyLevelUI>(root, "LevelUI");
+        lobby.CrossPromoSprite = Make.Child<tk2dUIItem>(root, "CrossPromoSprite", false);
+        lobby.EarnButton = Make.Child<tk2dUIItem>(root, "EarnButton");
+        lobby.EarnButtonSprite = lobby.EarnButton.GetComponent<tk2dSprite>();
+        lobby.EarnButtonNotif = Make.Child<NotifJewel>(root, "OffersNotif");
+        lobby.EarnButtonNotif.DateTimeKey = "OffersNotif";
+        lobby.CreditsText = Make.Child<tk2dTextMesh>(root, "CreditsText");
+        lobby.CoinEmitter = Emitter(root, "CoinEmitter", lobby.CreditsText.gameObject);
+        lobby.FlyupTextPrefab = Flyup();
+        lobby.NetworkIssuesDialog = Make.Child<NetworkIssuesDialog>(root, "NetworkIssuesDialog", false);
+        lobby.ModNotif = Make.Child<UserModNotif>(root, "UserModNotif", false);
+        lobby.LoadTarget = Make.Child<LoadTarget>(null, "LoadTarget");
+        Make.Child<CollectBonusDialog>(root, "CollectBonusDialog");
+        Make.Child<FBViralDialog>(root, "FBViralDialog").FlyupTextPrefab = lobby.FlyupTextPrefab;
+
+        List<BundleDescription> bundles = UserManager.Instance.User.LastBundleConfig.Bundles;
+        bundles = number == 1 ? bundles.Take(FirstLobbyCards).ToList() : bundles.Skip(FirstLobbyCards).ToList();
+        int count = bundles.Count;
+        lobby.Cards = new MapCard[count];
+        MapManager map = Make.Child<MapManager>(root, "Map");
+        map.MapButtons = new MapButton[count];
+        map.ActionButtons = new MapButton[count];
+        map.SlotMachines = new SlotMachineView[0];
+        for (int i = 0; i < count; i++)
+        {
+            BundleDescription bundle = bundles[i];
+            MapCard card = lobby.Cards[i] = Make.Child<MapCard>(root, bundle.Name);
+            card.MachineName = bundle.Name;
+            card.LoadType = bundle.LoadType;
+            card.PlayButton = Make.Child<tk2dUIItem>(card.gameObject, "PlayButton");
+            card.PlayButtonSprite = card.PlayButton.GetComponent<tk2dSprite>();
+            card.PlayButton.gameObject.AddComponent<tk2dSpriteAnimator>();
+            map.MapButtons[i] = MapPin(map.gameObject, bundle.Name + "Pin");
+            map.ActionButtons[i] = MapPin(map.MapButtons[i].gameObject, bundle.Name + "Sign");
+        }
+    }
+
+    static MapButton MapPin(GameObject parent, string name)
+    {
+        MapButton button = Make.Child<MapButton>(parent, name);
+        Make.Add<tk2dUIItem>(button.gameObject).OnClick += button.RaiseClicked;
+        return button;
+    }
+
+    static FlyupText Flyup()
+    {
+        return Make.Prefab<FlyupText>("FlyupText", f => Make.Child<tk2dTextMesh>(f.gameObject, "Text"));
+    }
+}

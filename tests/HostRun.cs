@@ -1,0 +1,57 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+
+/// <summary>
+/// Runs the host (Host.dll, built beside the tests) as its own process, so the game's static
+/// singletons start clean: a fresh save folder (removed after), the shipped resources, the given
+/// settings (SLOTS_* variables) and the script as stdin. Out is what `show` printed, Log the game's
+/// log, SavedUser the user as last saved (the newest of the rotating save files).
+/// </summary>
+sealed class HostRun
+{
+    public string Out, Log;
+    public JsonElement SavedUser;
+
+    public static HostRun Run(string script, params (string Name, string Value)[] settings)
+    {
+        var run = new HostRun();
+        string save = Path.Combine(Path.GetTempPath(), "hostrun-" + Guid.NewGuid().ToString("N"));
+        var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"")
+        {
+            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Path.GetTempPath(),
+        };
+        foreach (string name in start.Environment.Keys.Where(k => k.StartsWith("SLOTS_")).ToList())
+            start.Environment.Remove(name);
+        start.Environment["SLOTS_RESOURCES"] = Path.Combine(Workbooks.Root, "002_Engine", "Resources");
+        start.Environment["SLOTS_SAVE"] = save;
+        foreach (var s in settings)
+            start.Environment[s.Name] = s.Value;
+        using (Process host = Process.Start(start))
+        {
+            var log = host.StandardError.ReadToEndAsync();
+            var output = host.StandardOutput.ReadToEndAsync();
+            host.StandardInput.Write(script);
+            host.StandardInput.Close();
+            host.WaitForExit();
+            run.Out = output.Result;
+            run.Log = log.Result;
+        }
+        if (Directory.Exists(save))
+        {
+            run.SavedUser = Directory.GetFiles(save, "User*.dat").Select(f => JsonDocument.Parse(File.ReadAllText(f)).RootElement)
+                .OrderBy(d => d.GetProperty("Saved").GetDateTime()).Last().GetProperty("Data").Clone();
+            Directory.Delete(save, true);
+        }
+        return run;
+    }
+
+    /// <summary>The screens `show` printed, in order.</summary>
+    public string[] Screens => ("\n" + Out).Split("\n== ").Skip(1).ToArray();
+
+    /// <summary>What a screen shows at a path (a text's text or a sprite's name), or null.</summary>
+    public static string Shown(string screen, string path) =>
+        screen.Split('\n').Where(l => l.StartsWith(path + " = ") && !l.EndsWith("<button>")).Select(l => l.Substring(path.Length + 3).Trim('"', '[', ']')).FirstOrDefault();
+}
