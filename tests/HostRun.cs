@@ -6,8 +6,8 @@ using System.Text.Json;
 
 /// <summary>
 /// Runs the host (Host.dll, built beside the tests) as its own process, so the game's static
-/// singletons start clean: a fresh save folder (removed after), the shipped resources, the given
-/// settings (SLOTS_* variables) and the script as stdin. Out is what `show` printed, Log the game's
+/// singletons start clean: a fresh save folder (removed after) unless one is given, the shipped
+/// resources, the given settings (SLOTS_* variables) and the script as stdin. Out is what `show` printed, Log the game's
 /// log, SavedUser the user as last saved (the newest of the rotating save files).
 /// </summary>
 sealed class HostRun
@@ -18,7 +18,8 @@ sealed class HostRun
     public static HostRun Run(string script, params (string Name, string Value)[] settings)
     {
         var run = new HostRun();
-        string save = Path.Combine(Path.GetTempPath(), "hostrun-" + Guid.NewGuid().ToString("N"));
+        // a save folder given in the settings is kept for a later run; otherwise a fresh one is made and removed
+        string save = settings.FirstOrDefault(s => s.Name == "SLOTS_SAVE").Value ?? Folder();
         var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"")
         {
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Path.GetTempPath(),
@@ -40,12 +41,56 @@ sealed class HostRun
             run.Log = log.Result;
         }
         if (Directory.Exists(save))
-        {
             run.SavedUser = Directory.GetFiles(save, "User*.dat").Select(f => JsonDocument.Parse(File.ReadAllText(f)).RootElement)
                 .OrderBy(d => d.GetProperty("Saved").GetDateTime()).Last().GetProperty("Data").Clone();
-            Directory.Delete(save, true);
-        }
+        foreach (string dir in made.Where(Directory.Exists))
+            Directory.Delete(dir, true);
+        made.Clear();
         return run;
+    }
+
+    static readonly System.Collections.Generic.List<string> made = new System.Collections.Generic.List<string>();
+
+    static string Folder()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "hostrun-" + Guid.NewGuid().ToString("N"));
+        made.Add(dir);
+        return dir;
+    }
+
+    /// <summary>
+    /// A resources folder for the next run (SLOTS_RESOURCES): the shipped workbooks, with some
+    /// replaced by the tests' own, e.g. ("SlotMachineConfigs/Jungle", "JungleBonus") puts
+    /// tests/Data/JungleBonus.bytes in place of the shipped Jungle machine.
+    /// </summary>
+    public static string Resources(params (string Path, string Test)[] replaced)
+    {
+        string dir = Folder(), shipped = Path.Combine(Workbooks.Root, "002_Engine", "Resources");
+        foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(dir, Path.GetRelativePath(shipped, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(file, to);
+        }
+        foreach (var r in replaced)
+            File.Copy(Path.Combine(Workbooks.Root, "tests", "Data", r.Test + ".bytes"), Path.Combine(dir, r.Path + ".bytes"), true);
+        return dir;
+    }
+
+    /// <summary>
+    /// A content-server folder for the next run (SLOTS_CONTENT) serving these addresses.
+    /// </summary>
+    public static string Content(params (string Url, byte[] Data)[] files)
+    {
+        string dir = Folder();
+        foreach (var f in files)
+        {
+            var url = new Uri(f.Url);
+            string to = Path.Combine(dir, url.Host + Uri.UnescapeDataString(url.AbsolutePath));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.WriteAllBytes(to, f.Data);
+        }
+        return dir;
     }
 
     /// <summary>The screens `show` printed, in order.</summary>
