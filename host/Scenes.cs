@@ -61,6 +61,17 @@ static class Scenes
         ui.MenuDialog = Make.Child<MenuDialog>(cam, "MenuDialog", false);
         ui.OutOfCreditsDialog = Make.Child<OutOfCreditsDialog>(cam, "OutOfCreditsDialog", false);
         ui.BigWin = Make.Child<BigWin>(cam, "BigWin", false);
+        // the banner's words show sprites named after them (art blank); the explosion is a prefab
+        foreach (System.Reflection.FieldInfo word in typeof(BigWin).GetFields())
+        {
+            if (word.FieldType == typeof(tk2dSprite))
+            {
+                tk2dSprite sprite = Make.Child<tk2dSprite>(ui.BigWin.gameObject, word.Name);
+                sprite.SetSprite("bigwin_" + word.Name.ToLowerInvariant());
+                word.SetValue(ui.BigWin, sprite);
+            }
+        }
+        ui.BigWin.BigWinExplosion = Make.Prefab(() => Make.Obj("BigWinExplosion"));
         ui.LevelUI = Make.Child<LevelUI>(cam, "LevelUI");
         ui.SpinDooberEmitter = Emitter(cam, "SpinDooberEmitter", ui.LevelUI.Diamonds = Make.Obj("Diamonds", ui.LevelUI.gameObject));
 

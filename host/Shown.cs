@@ -3,8 +3,10 @@
 // same name the second and later get "#2", "#3"... so every path is one object.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using StandIns;
 using UnityEngine;
+using Wellezo.Core.Util;
 
 static class Shown
 {
@@ -37,9 +39,10 @@ static class Shown
         }
     }
 
-    /// <summary>Prints each active text mesh's text, each active button and each active sprite's name,
-    /// one a line: `path = "text"`, `path = <button>`, `path = [sprite]`; empty texts and sprites
-    /// show nothing and are left out.</summary>
+    /// <summary>Prints each active text mesh's text, each active button, each active sprite's name and
+    /// each drawn payline trail, one a line: `path = "text"`, `path = <button>`, `path = [sprite]`,
+    /// `path = ~x,y x,y ...~` (the points the line is laid through); empty texts and sprites show
+    /// nothing and are left out.</summary>
     public static void Show()
     {
         Console.WriteLine("== " + Player.LoadedScene + " at " + Time.time.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " s");
@@ -59,6 +62,11 @@ static class Shown
             if (sprite != null && Tk2d.SpriteName(sprite) != "")
             {
                 Console.WriteLine(o.Key + " = [" + Tk2d.SpriteName(sprite) + "]");
+            }
+            Trail trail = o.Value.GetComponent<Trail>();
+            if (trail != null && trail.Points.Count > 0 && trail.requiredPoints != null)
+            {
+                Console.WriteLine(o.Key + " = ~" + string.Join(" ", Array.ConvertAll(trail.requiredPoints, p => p.position.x.ToString("0", CultureInfo.InvariantCulture) + "," + p.position.y.ToString("0", CultureInfo.InvariantCulture))) + "~");
             }
         }
     }

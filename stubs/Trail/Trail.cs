@@ -1,7 +1,7 @@
 // Stand-in for the payline trail renderer (Wellezo.Core.Util.Trail): keeps the points of its line instead of drawing.
 // BuildLine lays the whole line through requiredPoints at once; otherwise the trail follows its object, adding its
-// position each frame until endEmit. Die stops it and destroys its GameObject lifeTime seconds later, when the
-// trail would have faded out.
+// position each frame until endEmit. Each point fades lifeTime seconds after it was drawn. Die stops it and destroys
+// its GameObject lifeTime seconds later, when the trail would have faded out.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -31,9 +31,11 @@ namespace Wellezo.Core.Util
         public bool endEmit;
 
         private List<Point> points = new List<Point>();
+        /// <summary>Time.time at which each point was drawn.</summary>
+        private List<float> drawn = new List<float>();
         private bool dying;
 
-        /// <summary>The points of the line as drawn so far (for the host and tests).</summary>
+        /// <summary>The points of the line as drawn so far and not yet faded (for the host and tests).</summary>
         public List<Point> Points
         {
             get { return points; }
@@ -43,13 +45,17 @@ namespace Wellezo.Core.Util
         {
             // A copy made by Instantiate starts with a line of its own.
             points = new List<Point>();
+            drawn = new List<float>();
         }
 
         public void BuildLine()
         {
             points.Clear();
+            drawn.Clear();
             if (requiredPoints != null)
                 points.AddRange(requiredPoints);
+            while (drawn.Count < points.Count)
+                drawn.Add(Time.time);
             endEmit = true;
         }
 
@@ -64,6 +70,11 @@ namespace Wellezo.Core.Util
 
         private void Update()
         {
+            while (drawn.Count > 0 && Time.time - drawn[0] >= lifeTime)
+            {
+                points.RemoveAt(0);
+                drawn.RemoveAt(0);
+            }
             if (endEmit)
                 return;
             Vector3 at = transform.position;
@@ -74,6 +85,7 @@ namespace Wellezo.Core.Util
                     return;
             }
             points.Add(new Point(at, transform.rotation));
+            drawn.Add(Time.time);
         }
 
         private void Faded()
