@@ -37,9 +37,9 @@ static class Shown
         }
     }
 
-    /// <summary>Prints each active text mesh's text, each active button and each active sprite's name,
-    /// one a line: `path = "text"`, `path = <button>`, `path = [sprite]`; empty texts and sprites
-    /// show nothing and are left out.</summary>
+    /// <summary>Prints each active text mesh's text, each active button, each active sprite's name and
+    /// each active progress bar's value, one a line: `path = "text"`, `path = <button>`, `path = [sprite]`,
+    /// `path = <bar 0.50>`; empty texts and sprites show nothing and are left out.</summary>
     public static void Show()
     {
         Console.WriteLine("== " + Player.LoadedScene + " at " + Time.time.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " s");
@@ -60,10 +60,15 @@ static class Shown
             {
                 Console.WriteLine(o.Key + " = [" + Tk2d.SpriteName(sprite) + "]");
             }
+            tk2dUIProgressBar bar = o.Value.GetComponent<tk2dUIProgressBar>();
+            if (bar != null)
+            {
+                Console.WriteLine(o.Key + " = <bar " + bar.Value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + ">");
+            }
         }
     }
 
-    /// <summary>The first active, enabled UI item whose object is named so or whose path ends in "/" + name.
+    /// <summary>The first active, enabled UI item whose object is named so or whose path is name or ends in "/" + name.
     /// None: prints the names of those there are.</summary>
     public static tk2dUIItem Button(string name)
     {
@@ -75,7 +80,7 @@ static class Shown
             {
                 continue;
             }
-            if (o.Value.name == name || o.Key.EndsWith("/" + name, StringComparison.Ordinal) || Player.PathOf(o.Value).EndsWith("/" + name, StringComparison.Ordinal))
+            if (o.Value.name == name || o.Key == name || o.Key.EndsWith("/" + name, StringComparison.Ordinal) || Player.PathOf(o.Value).EndsWith("/" + name, StringComparison.Ordinal))
             {
                 return item;
             }
