@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -15,6 +16,9 @@ public class LobbyJobTests
     static string Kept() => Path.Combine(Path.GetTempPath(), "lobbyjob-" + Guid.NewGuid().ToString("N"));
 
     static string Shown(HostRun run, int screen, string path) => HostRun.Shown(run.Screens[screen], path);
+
+    static double Count(HostRun run, string resource) =>
+        run.SavedUser.GetProperty("Resources").GetProperty(resource).GetProperty("Count").GetDouble();
 
     static byte[] Data(string name) => File.ReadAllBytes(Path.Combine(Workbooks.Root, "tests", "Data", name + ".bytes"));
 
@@ -62,19 +66,22 @@ public class LobbyJobTests
             Assert.Equal(new[] { 0, 1, 2 }, new[] { "User4", "User5", "User6" }.Select(f =>
                 JsonDocument.Parse(File.ReadAllText(Path.Combine(save, f + ".dat"))).RootElement.GetProperty("Data").GetProperty("SaveCycle").GetInt32()));
 
-            // the saved player, 5 hours later
+            // the saved player, 5 hours later, collects again and quits in a machine after a spin
             EditSaves(save, s => Regex.Replace(s, "\"LastCollection\": \"[^\"]*\"", "\"LastCollection\": \"" + DateTime.Now.AddHours(-5).ToString("o") + "\""));
-            HostRun second = HostRun.Run("wait 3\nshow\npress Lobby/CollectButton\nwait 7\nshow\n", ("SLOTS_SAVE", save));
+            HostRun second = HostRun.Run("wait 3\nshow\npress Lobby/CollectButton\nwait 7\nshow\npress Jungle/PlayButton\nwait 5\npress HelpCloseButton\npress SpinButton\nwait 10\n", ("SLOTS_SAVE", save));
             Assert.DoesNotContain("NEW USER", second.Log);
             Assert.Equal("button_bonus_collect", Shown(second, 0, "Lobby/CollectButton"));
             Assert.Equal("1,500.00", Shown(second, 0, "Lobby/CreditsText"));
             Assert.Equal("2,000.00", Shown(second, 1, "Lobby/CreditsText"));
+            Assert.Equal(1, second.SavedUser.GetProperty("Stats").GetProperty("SpinCount").GetInt32());
 
-            // broken saves: the backup made at the last lobby start (before that collection)
+            // broken saves: the backup made at the last lobby start, brought forward by Mini.dat
             EditSaves(save, s => "broken");
             HostRun third = HostRun.Run("wait 3\nshow\n", ("SLOTS_SAVE", save));
             Assert.Contains("Blob_Load_Backup_Success", third.Log);
-            Assert.Equal("1,500.00", Shown(third, 0, "Lobby/CreditsText"));
+            Assert.Contains("LoadFromMiniData", third.Log);
+            Assert.Equal(Count(second, "Credits"), double.Parse(Shown(third, 0, "Lobby/CreditsText"), NumberStyles.Number, CultureInfo.InvariantCulture));
+            Assert.Equal(Count(second, "Exp"), Count(third, "Exp"));
         }
         finally
         {

@@ -546,11 +546,8 @@ public class UserManager
 
                 if (pieces.Length == 2)
                 {
-                    // The stored values are parsed as whole numbers. A fractional Credits or Exp
-                    // written by miniSave makes Convert.ToInt64 throw, and the empty catch below
-                    // then leaves the user unchanged.
-                    double miniCreds = Convert.ToInt64(pieces[0]);
-                    double miniExp = Convert.ToInt64(pieces[1]);
+                    double miniCreds = Convert.ToDouble(pieces[0]);
+                    double miniExp = Convert.ToDouble(pieces[1]);
 
                     if (miniExp > User.Exp && User.Level.LevelNum < GameConfig.Instance.HighestLevel().LevelNum)
                     {

@@ -223,10 +223,15 @@ namespace StandIns
             Loop.Broadcast(m => m.OnApplicationPause, paused);
         }
 
-        /// <summary>Sends OnApplicationQuit to every script on an active object (the host is quitting).</summary>
+        /// <summary>Sends OnApplicationQuit to every script on an active object (the host is quitting), then
+        /// destroys every object as Unity does on quit (OnDisable, OnDestroy).</summary>
         public static void ApplicationQuit()
         {
             Loop.Broadcast(m => m.OnApplicationQuit, null);
+            foreach (GameObject root in Loop.LiveRoots())
+            {
+                Loop.DestroyNow(root);
+            }
         }
 
         /// <summary>Reseeds UnityEngine.Random.</summary>
