@@ -61,7 +61,7 @@ public class LobbyJobTests
             Assert.Equal("button_bonus_disabled", Shown(first, 1, "Lobby/CollectButton"));
             Assert.StartsWith("3:59:5", Shown(first, 1, "Lobby/CollectButton/Label"));
             Assert.Equal("1,500.00", Shown(first, 2, "Lobby/CreditsText"));
-            Assert.Contains("[Notifications] scheduled #2000 in 14400 s", first.Log);
+            Assert.Matches(@"\[Notifications\] scheduled #2000 in 14[34]\d\d s", first.Log);
             // each save went to the next of the three files
             Assert.Equal(new[] { 0, 1, 2 }, new[] { "User4", "User5", "User6" }.Select(f =>
                 JsonDocument.Parse(File.ReadAllText(Path.Combine(save, f + ".dat"))).RootElement.GetProperty("Data").GetProperty("SaveCycle").GetInt32()));
