@@ -43,8 +43,15 @@ static class Machines
         GameObject bg = Make.Obj("Background", root);
         bg.AddComponent<tk2dSprite>();
         bg.AddComponent<MeshRenderer>();
-        Component manager = Make.Add(bg, background, Make.Obj("BackgroundParts", root));
+        GameObject parts = Make.Obj("BackgroundParts", root);
+        Component manager = Make.Add(bg, background, parts);
         background.GetField("startingScale").SetValue(manager, Vector3.one);
+        // the art the manager shows and hides: a sprite named after its field, hidden at first; its music loops
+        foreach (System.Reflection.FieldInfo field in background.GetFields())
+        {
+            if (field.FieldType == typeof(GameObject) && (field.Name.EndsWith("Transition") || field.Name == "NightSparkles")) field.SetValue(manager, Art(parts, field.Name, false));
+            if (field.FieldType == typeof(AudioSource)) field.SetValue(manager, Music(parts, field.Name));
+        }
         if (manager is TempleGatesBGManager)
         {
             TempleGatesFreespinTransition pick = Make.Child<TempleGatesFreespinTransition>(root, "FreeSpinTransition", false);
@@ -54,9 +61,16 @@ static class Machines
         else if (manager is TreasureRoomBGManager)
         {
             TreasureRoomBGManager treasure = (TreasureRoomBGManager)manager;
-            treasure.BonusBG = Make.Child<tk2dSprite>(root, "BonusBG").gameObject;
-            treasure.NonBonusBG = new[] { Make.Child<tk2dSprite>(root, "RoomBG").gameObject };
+            treasure.BonusBG = Art(root, "BonusBG", true);
+            treasure.NonBonusBG = new[] { Art(root, "RoomBG", true) };
             treasure.ChildrenPos = new Vector3[1];
+        }
+        else if (manager is HimalayasBGManager)
+        {
+            // this manager loads no music: its prefab brings it (the far-east loops, as GreatWall's)
+            HimalayasBGManager himalayas = (HimalayasBGManager)manager;
+            himalayas.SlotMusic.clip = Resources.Load("Audio/FarEast/AdventureSlots_FarEast_Ambience_Loop") as AudioClip;
+            himalayas.BonusMusic.clip = himalayas.FreeSpinMusic.clip = Resources.Load("Audio/FarEast/AdventureSlots_FarEast_TranquilMusic_Loop") as AudioClip;
         }
 
         HelpDialog help = Make.Child<HelpDialog>(root, "HelpDialog");
@@ -80,6 +94,20 @@ static class Machines
             if (field != null) field.SetValue(screen, game);
         }
         return root;
+    }
+
+    static GameObject Art(GameObject parent, string name, bool active)
+    {
+        tk2dSprite sprite = Make.Child<tk2dSprite>(parent, name, active);
+        sprite.SetSprite(name);
+        return sprite.gameObject;
+    }
+
+    static AudioSource Music(GameObject parent, string name)
+    {
+        AudioSource music = Make.Child<AudioSource>(parent, name);
+        music.loop = true;
+        return music;
     }
 
     static ScreenBehavior Screen(GameObject root, string name, string type)

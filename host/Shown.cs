@@ -37,8 +37,9 @@ static class Shown
         }
     }
 
-    /// <summary>Prints each active text mesh's text, each active button and each active sprite's name,
-    /// one a line: `path = "text"`, `path = <button>`, `path = [sprite]`; empty texts and sprites
+    /// <summary>Prints each active text mesh's text, each active button, each active sprite's name and
+    /// each sound playing, one a line: `path = "text"`, `path = <button>`, `path = [sprite]`,
+    /// `path = (sound)` or `(sound 30%)` below full volume; empty texts and sprites and silent sounds
     /// show nothing and are left out.</summary>
     public static void Show()
     {
@@ -59,6 +60,13 @@ static class Shown
             if (sprite != null && Tk2d.SpriteName(sprite) != "")
             {
                 Console.WriteLine(o.Key + " = [" + Tk2d.SpriteName(sprite) + "]");
+            }
+            foreach (AudioSource audio in Player.Playing(o.Value))
+            {
+                if (audio.volume > 0)
+                {
+                    Console.WriteLine(o.Key + " = (" + audio.clip.name + (audio.volume < 1 ? " " + (int)Math.Round(audio.volume * 100) + "%" : "") + ")");
+                }
             }
         }
     }

@@ -1,5 +1,7 @@
 // Stand-in for Unity (UnityEngine.AudioSource): plays nothing; keeps its clip, volume, loop and
 // time, and whether it is playing (until Stop, or the clip's length has passed when not looping).
+// As in Unity it plays when its object comes on with a clip set and stops when the object goes off;
+// a source on an inactive object does not play.
 namespace UnityEngine
 {
     public sealed class AudioSource : Behaviour
@@ -49,6 +51,10 @@ namespace UnityEngine
 
         public void Play()
         {
+            if (!gameObject.activeInHierarchy)
+            {
+                return;
+            }
             playing = true;
             playStarted = Time.time;
         }

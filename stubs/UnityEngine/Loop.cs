@@ -226,6 +226,12 @@ namespace StandIns
             {
                 foreach (Component c in o.components.ToArray())
                 {
+                    // an audio source plays its clip when its object comes on (Unity's play on awake)
+                    AudioSource audio = c as AudioSource;
+                    if (audio != null && audio.m_clip != null && o.activeInHierarchy)
+                    {
+                        audio.Play();
+                    }
                     MonoBehaviour mb = c as MonoBehaviour;
                     if (mb == null || mb.destroyed || !o.activeInHierarchy)
                     {
@@ -263,6 +269,12 @@ namespace StandIns
             {
                 foreach (Component c in o.components.ToArray())
                 {
+                    // and stops when it goes off
+                    AudioSource audio = c as AudioSource;
+                    if (audio != null)
+                    {
+                        audio.Stop();
+                    }
                     MonoBehaviour mb = c as MonoBehaviour;
                     if (mb == null || mb.destroyed)
                     {

@@ -307,6 +307,21 @@ namespace StandIns
             camera.unitsPerPixel = unitsPerPixel;
         }
 
+        /// <summary>The object's audio sources that are playing a clip now.</summary>
+        public static List<AudioSource> Playing(GameObject go)
+        {
+            List<AudioSource> playing = new List<AudioSource>();
+            foreach (Component c in go.components)
+            {
+                AudioSource source = c as AudioSource;
+                if (source != null && source.isPlaying && source.m_clip != null)
+                {
+                    playing.Add(source);
+                }
+            }
+            return playing;
+        }
+
         /// <summary>A sound of that name and length (no samples), for a scene's or prefab's fields.</summary>
         public static AudioClip Clip(string name, float length)
         {
