@@ -40,9 +40,10 @@ static class Shown
     }
 
     /// <summary>Prints each active text mesh's text, each active button, each active sprite's name and
-    /// each active progress bar's value and each drawn payline trail, one a line: `path = "text"`,
-    /// `path = <button>`, `path = [sprite]`, `path = <bar 0.50>`, `path = ~x,y x,y ...~` (the points
-    /// the line is laid through); empty texts and sprites show nothing and are left out.</summary>
+    /// each active progress bar's value, each drawn payline trail and each sound playing, one a line:
+    /// `path = "text"`, `path = <button>`, `path = [sprite]`, `path = <bar 0.50>`, `path = ~x,y x,y ...~`
+    /// (the points the line is laid through), `path = (sound)` or `(sound 30%)` below full volume;
+    /// empty texts and sprites and silent sounds show nothing and are left out.</summary>
     public static void Show()
     {
         Console.WriteLine("== " + Player.LoadedScene + " at " + Time.time.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " s");
@@ -72,6 +73,13 @@ static class Shown
             if (bar != null)
             {
                 Console.WriteLine(o.Key + " = <bar " + bar.Value.ToString("0.00", CultureInfo.InvariantCulture) + ">");
+            }
+            foreach (AudioSource audio in Player.Playing(o.Value))
+            {
+                if (audio.volume > 0)
+                {
+                    Console.WriteLine(o.Key + " = (" + audio.clip.name + (audio.volume < 1 ? " " + (int)Math.Round(audio.volume * 100) + "%" : "") + ")");
+                }
             }
         }
     }

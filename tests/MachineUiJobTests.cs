@@ -92,7 +92,7 @@ public class MachineUiJobTests
         string[] s = run.Screens;
         Assert.Contains("Jungle(Clone)/HelpDialog/HelpCloseButton = <button>", s[0]);
         Assert.DoesNotContain("Jungle(Clone)/MainSlot", s[0]);
-        Assert.DoesNotContain("Jungle(Clone)/Background", s[0]);
+        Assert.DoesNotContain("Jungle(Clone)/Background = ", s[0]);
         Assert.Equal("sound_control_effects_off", HostRun.Shown(s[1], "UI/Camera/MenuDialog/MuteSound"));
         Assert.Equal("sound_control_music_off", HostRun.Shown(s[1], "UI/Camera/MenuDialog/MuteMusic"));
         Assert.Contains("UI/PurchaseDialog/Content/BuyButton = <button>", s[2]);
