@@ -179,6 +179,9 @@ public class EconomyJobTests
         Assert.Contains("scheduled #12000 in ", second.Log);
         Assert.Equal(4, second.SavedUser.GetProperty("PendingIncentives").GetArrayLength());
         Assert.Equal(500, Inflow(second.SavedUser, "Incentive"));
+        // the same user keeps the variants hashed from its id (J49)
+        Func<HostRun, string> experiments = r => r.Log.Split('\n').First(l => l.Contains("Event experiments"));
+        Assert.Equal(experiments(first), experiments(second));
         Directory.Delete(save, true);
     }
 

@@ -251,9 +251,9 @@ public class UserManager
 		int hash;
 		
 		if (string.IsNullOrEmpty (salt)) {
-			hash = (User.UserID + experimentName).GetHashCode ();
+			hash = StableHash (User.UserID + experimentName);
 		} else {
-			hash = (User.UserID + experimentName + salt).GetHashCode ();		
+			hash = StableHash (User.UserID + experimentName + salt);		
 		}
 		
 		// Negation makes hash non-negative for every value except int.MinValue, which stays
@@ -264,6 +264,18 @@ public class UserManager
 		System.Random rnd = new System.Random (hash);
 		int val = rnd.Next (variants);
 		Experiments[experimentName] = val;
+	}
+
+	/// <summary>
+	/// The same string gives the same value in every run; string.GetHashCode is randomized per
+	/// process on .NET, which would move a user to another variant on each start.
+	/// </summary>
+	static int StableHash (string s)
+	{
+		int hash = 0;
+		foreach (char c in s)
+			hash = unchecked (hash * 31 + c);
+		return hash;
 	}
 
 	public void InitAchievements ()
