@@ -190,14 +190,16 @@ public class EconomyJobTests
     static bool started;
 
     /// <summary>The game in this process, up to the lobby, once (its singletons can't start twice);
-    /// logged out of Facebook, with an account that likes the fan page.</summary>
+    /// logged out of Facebook, with an account that likes the fan page and two friends without the game,
+    /// whom the player invites in the first request dialog.</summary>
     static void Lobby()
     {
         if (started) return;
         started = true;
         string dir = Path.Combine(Path.GetTempPath(), "economy-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
-        System.IO.File.WriteAllText(Path.Combine(dir, "fb.json"), "{ \"userId\": \"1001\", \"likes\": [\"" + UserManager.FAN_PAGE_ID + "\"] }");
+        System.IO.File.WriteAllText(Path.Combine(dir, "fb.json"), "{ \"userId\": \"1001\", \"likes\": [\"" + UserManager.FAN_PAGE_ID + "\"], \"requestPicks\": [[\"2\", \"3\"]],"
+            + " \"friends\": [{ \"id\": \"2\", \"first_name\": \"Bo\", \"installed\": false }, { \"id\": \"3\", \"first_name\": \"Cy\", \"installed\": false }] }");
         Settings.ResourcesFolder = Path.Combine(Workbooks.Root, "002_Engine", "Resources");
         Settings.SaveFolder = dir;
         Settings.FacebookFile = Path.Combine(dir, "fb.json");
@@ -236,7 +238,7 @@ public class EconomyJobTests
     }
 
     [Fact]
-    public void TheFacebookDialogPaysForLoggingInAndLikingOnce()
+    public void TheFacebookDialogPaysForLoggingInLikingAndInvitingOnce()
     {
         Lobby();
         User user = UserManager.Instance.User;
@@ -257,8 +259,14 @@ public class EconomyJobTests
         Player.Run(1);
         Assert.Equal(credits + 3000, user.Credits);
         Assert.Equal("done", sprite("LikeButton"));
+        // both friends are invited in one request and pay the invite bounty (50 each); none is left to invite
+        Assert.Equal("invitefriends", sprite("InviteButton"));
+        Press("FBViralDialog", "InviteButton");
+        Assert.Equal(credits + 3100, user.Credits);
+        Assert.Equal(2, user.GetResource("Invites_Sent").Count);
+        Assert.Equal("done", sprite("InviteButton"));
         dialog.Open();
         Player.Run(1);
-        Assert.Equal(credits + 3000, user.Credits);
+        Assert.Equal(credits + 3100, user.Credits);
     }
 }

@@ -73,9 +73,15 @@ public class FBViralDialog : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// As Open advertises: variant 2 of "FBInvite" pays per friend who installs, any other value
+    /// per invitation. InviteCallback re-enables the button.
+    /// </summary>
     void InviteChain()
     {
         InviteButton.enabled = false;
+        bool perInstall = UserManager.Instance.GetExperiment("FBInvite") == 2;
+        UserManager.Instance.InviteFriends(InviteTargets ?? UserManager.Instance.GetValidInviteFriends(), perInstall ? null : "InviteBounty", perInstall ? "InstallBounty" : null, InviteCallback);
     }
 
     /// <summary>

@@ -1092,8 +1092,47 @@ public class UserManager
         }
     }
 	
+	/// <summary>
+	/// Offers the friends in Facebook's request dialog. Each friend the player sends to is marked
+	/// invited and either pays the inviteBounty gift now or keeps the installBounty name, which
+	/// UpdateFriend pays once the friend installs. callback gets the count sent and the credits paid.
+	/// </summary>
 	public void InviteFriends (List<FBFriend> friends, string inviteBounty, string installBounty, Action<int, double> callback)
 	{
+        FB.AppRequest("Come play with me!", to: friends.ConvertAll(f => f.ID).ToArray(), title: "Invite friends", callback: delegate (FBResult result) {
+            int count = 0;
+            double reward = 0;
+            var dict = string.IsNullOrEmpty(result.Error) ? Json.Deserialize(result.Text) as Dictionary<string, object> : null;
+            object sent;
+
+            if (dict != null && dict.TryGetValue("to", out sent))
+            {
+                foreach (object id in (List<object>)sent)
+                {
+                    FBFriend friend;
+                    if (!User.FBFriends.TryGetValue((string)id, out friend))
+                        continue;
+
+                    friend.LastInvite = DateTime.UtcNow;
+                    friend.InstallBounty = installBounty;
+                    if (!string.IsNullOrEmpty(inviteBounty))
+                    {
+                        friend.CollectedInviteBounty = true;
+                        reward += User.LastBundleConfig.GetGift(inviteBounty).Count;
+                    }
+                    count++;
+                }
+            }
+
+            if (reward > 0)
+            {
+                User.UpdateResource(new Resource { Name = User.LastBundleConfig.GetGift(inviteBounty).Name, Count = reward });
+                User.GetResource("InviteBountyTotal").Count += reward;
+            }
+            Save();
+
+            callback(count, reward);
+        });
     }
 
     /// <summary>

@@ -8,7 +8,8 @@
 //     "likes": ["PAGE_ID"],         // ids of the pages the user likes      -> GET me/likes/<page id>
 //     "friends": [ { "id": "2", "name": "Ann Lee", "first_name": "Ann", "last_name": "Lee",
 //                    "gender": "female", "installed": true } ]            -> GET me/friends?...
-//     "apprequests": [ { "id": "r1", "message": "..." } ] }              -> GET me/apprequests, DELETE <id>
+//     "apprequests": [ { "id": "r1", "message": "..." } ],               -> GET me/apprequests, DELETE <id>
+//     "requestPicks": [ ["2", "3"] ] }  // whom the player sends each app-request dialog to, one list per dialog
 // Every answer reaches its callback on a later frame; each call and answer is written to the log.
 using System.Collections.Generic;
 using System.IO;
@@ -94,6 +95,28 @@ public sealed class FB
         else
             result = new FBResult("", "the Facebook stand-in has no answer for " + method + " " + path);
         Answer("API " + method + " " + query, result, callback);
+    }
+
+    /// <summary>
+    /// The app-request dialog offering the friends in to: the player sends to those of the next "requestPicks"
+    /// list that are offered (each list answers one dialog); with none left they close it unsent.
+    /// Answers {"request": id, "to": [ids]}, or {"cancelled": true}.
+    /// </summary>
+    public static void AppRequest(string message, string[] to = null, string title = "", FacebookDelegate callback = null)
+    {
+        FBResult result;
+        List<object> picks = List("requestPicks");
+        if (!loggedIn)
+            result = new FBResult("", "not logged in");
+        else if (picks.Count == 0)
+            result = new FBResult(Json.Serialize(new Dictionary<string, object> { { "cancelled", true } }), null);
+        else
+        {
+            List<object> sent = ((List<object>)picks[0]).FindAll(id => to == null || System.Array.IndexOf(to, id as string) >= 0);
+            picks.RemoveAt(0);
+            result = new FBResult(Json.Serialize(new Dictionary<string, object> { { "request", "request" + picks.Count }, { "to", sent } }), null);
+        }
+        Answer("AppRequest(" + title + ": " + message + ")", result, callback);
     }
 
     /// <summary>The link the app was last opened through (StandIns.DeepLink), else empty.</summary>
