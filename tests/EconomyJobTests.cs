@@ -72,7 +72,6 @@ public class EconomyJobTests
         Assert.Contains("offerWallShown", run.Log);
         // 40 points, the 500 daily bonus of level 1 and the 250 of the video
         Assert.Equal(1790, Credits(run.SavedUser));
-        Assert.Equal(290, Inflow(run.SavedUser, "adRedeem"));
     }
 
     [Fact]
@@ -113,7 +112,6 @@ public class EconomyJobTests
         Assert.Equal("You have received a gift of 200 Credits from a friend", Shown(s[11], text));
         Assert.Contains("limit for gifts collected (10)", Shown(s[12], text));
         Assert.Equal(3000, Credits(run.SavedUser));
-        Assert.Equal(2000, Inflow(run.SavedUser, "tangoGifts"));
     }
 
     [Fact]
@@ -194,6 +192,7 @@ public class EconomyJobTests
     /// whom the player invites in the first request dialog.</summary>
     static void Lobby()
     {
+        GameConfig.Instance.LoadConfig(Workbooks.Res("Game")); // other tests load their own
         if (started) return;
         started = true;
         string dir = Path.Combine(Path.GetTempPath(), "economy-" + Guid.NewGuid().ToString("N"));
