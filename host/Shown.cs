@@ -38,8 +38,8 @@ static class Shown
     }
 
     /// <summary>Prints each active text mesh's text, each active button and each active sprite's name,
-    /// one a line: `path = "text"`, `path = <button>`, `path = [sprite]`; empty texts and sprites
-    /// show nothing and are left out.</summary>
+    /// one a line: `path = "text"`, `path = <button>`, `path = [sprite]`, and the width a clipped
+    /// sprite shows (a bar): `path = <clip 0.50>`; empty texts and sprites show nothing and are left out.</summary>
     public static void Show()
     {
         Console.WriteLine("== " + Player.LoadedScene + " at " + Time.time.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " s");
@@ -59,6 +59,11 @@ static class Shown
             if (sprite != null && Tk2d.SpriteName(sprite) != "")
             {
                 Console.WriteLine(o.Key + " = [" + Tk2d.SpriteName(sprite) + "]");
+            }
+            tk2dClippedSprite clipped = sprite as tk2dClippedSprite;
+            if (clipped != null)
+            {
+                Console.WriteLine(o.Key + " = <clip " + Tk2d.ClipWidth(clipped).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + ">");
             }
         }
     }

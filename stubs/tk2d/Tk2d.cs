@@ -38,6 +38,12 @@ namespace StandIns
             return sprite.ShownName;
         }
 
+        /// <summary>The width of the part a clipped sprite shows (0..1), e.g. how full a bar is.</summary>
+        public static float ClipWidth(tk2dClippedSprite sprite)
+        {
+            return sprite.Clip.width;
+        }
+
         /// <summary>Adds a sprite of that name and size (local units) to a collection.</summary>
         public static void AddSprite(tk2dSpriteCollectionData collection, string name, float width, float height)
         {

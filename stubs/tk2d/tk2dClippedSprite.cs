@@ -5,6 +5,8 @@ public class tk2dClippedSprite : tk2dBaseSprite
 {
     Rect clipRect = new Rect(0, 0, 1, 1);
 
+    internal Rect Clip { get { return clipRect; } }
+
     public Rect ClipRect
     {
         set { clipRect = value; }
