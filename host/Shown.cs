@@ -39,11 +39,12 @@ static class Shown
         }
     }
 
-    /// <summary>Prints each active text mesh's text, each active button, each active sprite's name and
-    /// each active progress bar's value, each drawn payline trail and each sound playing, one a line:
-    /// `path = "text"`, `path = <button>`, `path = [sprite]`, `path = <bar 0.50>`, `path = ~x,y x,y ...~`
-    /// (the points the line is laid through), `path = (sound)` or `(sound 30%)` below full volume;
-    /// empty texts and sprites and silent sounds show nothing and are left out.</summary>
+    /// <summary>Prints each active text mesh's text, each active button, each active sprite's name,
+    /// the width a clipped sprite shows (a bar), each active progress bar's value, each drawn payline
+    /// trail and each sound playing, one a line: `path = "text"`, `path = <button>`, `path = [sprite]`,
+    /// `path = <clip 0.50>`, `path = <bar 0.50>`, `path = ~x,y x,y ...~` (the points the line is laid
+    /// through), `path = (sound)` or `(sound 30%)` below full volume; empty texts and sprites and
+    /// silent sounds show nothing and are left out.</summary>
     public static void Show()
     {
         Console.WriteLine("== " + Player.LoadedScene + " at " + Time.time.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " s");
@@ -63,6 +64,11 @@ static class Shown
             if (sprite != null && Tk2d.SpriteName(sprite) != "")
             {
                 Console.WriteLine(o.Key + " = [" + Tk2d.SpriteName(sprite) + "]");
+            }
+            tk2dClippedSprite clipped = sprite as tk2dClippedSprite;
+            if (clipped != null)
+            {
+                Console.WriteLine(o.Key + " = <clip " + Tk2d.ClipWidth(clipped).ToString("0.00", CultureInfo.InvariantCulture) + ">");
             }
             Trail trail = o.Value.GetComponent<Trail>();
             if (trail != null && trail.Points.Count > 0 && trail.requiredPoints != null)
