@@ -28,7 +28,8 @@ public class BonusTests
         var results = machine.GetResults(10).ToList();
         Assert.Equal(0, results.Last().Winning);
         Assert.All(results.Take(results.Count - 1), r => Assert.True(r.Winning > 0));
-        Assert.All(results, r => Assert.InRange(r.Steps, 1, machine.Config.SpinMax));
+        // a move is a number the wheel shows, 1 to 9
+        Assert.All(Enumerable.Range(0, 100).SelectMany(i => machine.GetResults(10)), r => Assert.InRange(r.Steps, 1, 9));
         Assert.Contains(results.Count - 1, machine.Config.PossibleSteps.Select(s => s.Steps));
     }
 

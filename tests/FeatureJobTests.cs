@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.Json;
@@ -130,5 +131,22 @@ public class FeatureJobTests
         Assert.Equal(40, stats.GetProperty("CreditInflow").GetProperty("DoubleOrNothing").GetDouble());
         Assert.Equal(40, stats.GetProperty("CreditOutflow").GetProperty("DoubleOrNothing").GetDouble());
         Assert.Equal(1070, run.SavedUser.GetProperty("Resources").GetProperty("Credits").GetProperty("Count").GetDouble());
+    }
+    [Fact]
+    public void HiLoAllowsAsManyRightGuessesAsItsStepAndPaysThatRung()
+    {
+        // only Step 3 has weight; the likelier side is guessed each time: three right, then the miss, paid rung 3 (10 x the bet of 5)
+        HostRun run = HostRun.Start(("SLOTS_RESOURCES", HostRun.Resources(("Bundles", "FeatureBundles"), ("SlotMachineConfigs/GreatWall", "FeatureGreatWall"), ("BonusConfigs/GreatWallBonus", "HiLoStep3"))));
+        string screen = run.Screen("wait 3\npress NextLobbyButton\nwait 3\npress GreatWall/PlayButton\nwait 5\npress HelpCloseButton\npress SpinButton\nwait 10\npress TransitionButton\nwait 6\n");
+        for (int guess = 0; guess < 4; guess++)
+        {
+            Assert.Matches("Bonus/(Hi|Lo)Button = <button>", screen);
+            int card = new List<string> { "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K", "A" }.IndexOf(HostRun.Shown(screen, "Card(Clone)/ValueText")) + 2;
+            screen = run.Screen("press " + (card > 8 ? "LoButton" : "HiButton") + "\nwait 8\n");
+        }
+        Assert.DoesNotMatch("Bonus/(Hi|Lo)Button = <button>", screen);
+        run.Screen(Steps("wait 1\npress CollectButton\npress OKButton\n", 10) + "key Escape\nwait 3\n");
+        run.Stop();
+        Assert.Equal(50, run.SavedUser.GetProperty("Stats").GetProperty("CreditInflow").GetProperty("GreatWall").GetDouble());
     }
 }

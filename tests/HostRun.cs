@@ -15,11 +15,24 @@ sealed class HostRun
     public string Out, Log;
     public JsonElement SavedUser;
 
+    Process host;
+    System.Threading.Tasks.Task<string> log, output;
+    string save, shown = "";
+
     public static HostRun Run(string script, params (string Name, string Value)[] settings)
+    {
+        HostRun run = Start(settings);
+        run.output = run.host.StandardOutput.ReadToEndAsync();
+        run.host.StandardInput.Write(script);
+        return run.Stop();
+    }
+
+    /// <summary>The host started and left waiting for commands: Screen runs some, Stop ends it.</summary>
+    public static HostRun Start(params (string Name, string Value)[] settings)
     {
         var run = new HostRun();
         // a save folder given in the settings is kept for a later run; otherwise a fresh one is made and removed
-        string save = settings.FirstOrDefault(s => s.Name == "SLOTS_SAVE").Value ?? Folder();
+        run.save = settings.FirstOrDefault(s => s.Name == "SLOTS_SAVE").Value ?? Folder();
         var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"")
         {
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Path.GetTempPath(),
@@ -27,26 +40,41 @@ sealed class HostRun
         foreach (string name in start.Environment.Keys.Where(k => k.StartsWith("SLOTS_")).ToList())
             start.Environment.Remove(name);
         start.Environment["SLOTS_RESOURCES"] = Path.Combine(Workbooks.Root, "002_Engine", "Resources");
-        start.Environment["SLOTS_SAVE"] = save;
+        start.Environment["SLOTS_SAVE"] = run.save;
         foreach (var s in settings)
             start.Environment[s.Name] = s.Value;
-        using (Process host = Process.Start(start))
-        {
-            var log = host.StandardError.ReadToEndAsync();
-            var output = host.StandardOutput.ReadToEndAsync();
-            host.StandardInput.Write(script);
-            host.StandardInput.Close();
-            host.WaitForExit();
-            run.Out = output.Result;
-            run.Log = log.Result;
-        }
+        run.host = Process.Start(start);
+        run.log = run.host.StandardError.ReadToEndAsync();
+        return run;
+    }
+
+    /// <summary>Runs the commands, then `show`, and gives back what it printed (up to the usage line
+    /// that the unknown command after it prints), so the next commands can follow the screen.</summary>
+    public string Screen(string commands)
+    {
+        host.StandardInput.Write(commands + "show\nend\n");
+        host.StandardInput.Flush();
+        string screen = "", line;
+        while (!(line = host.StandardOutput.ReadLine()).StartsWith("commands:"))
+            screen += line + "\n";
+        shown += screen;
+        return screen;
+    }
+
+    public HostRun Stop()
+    {
+        host.StandardInput.Close();
+        Out = shown + (output ?? host.StandardOutput.ReadToEndAsync()).Result;
+        host.WaitForExit();
+        host.Dispose();
+        Log = log.Result;
         if (Directory.Exists(save))
-            run.SavedUser = Directory.GetFiles(save, "User*.dat").Select(f => JsonDocument.Parse(File.ReadAllText(f)).RootElement)
+            SavedUser = Directory.GetFiles(save, "User*.dat").Select(f => JsonDocument.Parse(File.ReadAllText(f)).RootElement)
                 .OrderBy(d => d.GetProperty("Saved").GetDateTime()).Last().GetProperty("Data").Clone();
         foreach (string dir in made.Where(Directory.Exists))
             Directory.Delete(dir, true);
         made.Clear();
-        return run;
+        return this;
     }
 
     static readonly System.Collections.Generic.List<string> made = new System.Collections.Generic.List<string>();

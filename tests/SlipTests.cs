@@ -5,7 +5,7 @@ using System.Text.Json;
 using Xunit;
 
 /// <summary>
-/// Issue 9: the slips mended in 002_Engine, each through the game as the host runs it.
+/// Slips mended in 002_Engine, each through the game as the host runs it.
 /// </summary>
 public class SlipTests
 {
@@ -13,12 +13,12 @@ public class SlipTests
         user.GetProperty("Resources").TryGetProperty(name, out JsonElement r) ? r.GetProperty("Count").GetDouble() : 0;
 
     [Fact]
-    public void AWinOrALossResetsTheOtherStreakAndPerSpinValuesHoldOneSpin()
+    public void AWinOrALossResetsTheOtherStreakPerSpinValuesHoldOneSpinAndDiamondsAddUp()
     {
         string resources = HostRun.Resources(("SlotMachineConfigs/Jungle", "SpinAlwaysWins"), ("SlotMachineConfigs/Mayan", "SpinNeverWins"), ("Bundles", "SpinBundlesMayan1"));
         // a loss on Mayan, two wins of 20 (4 x the bet of 5) on Jungle - the second press ends the first win's display - and a loss on Mayan
         string mayan = "press Mayan/PlayButton\nwait 5\npress HelpCloseButton\npress SpinButton\nwait 4\nkey Escape\nwait 3\n";
-        HostRun run = HostRun.Run("wait 3\n" + mayan + "press Jungle/PlayButton\nwait 5\npress HelpCloseButton\npress SpinButton\nwait 6\npress SpinButton\npress SpinButton\nwait 6\nkey Escape\nwait 3\n" + mayan,
+        HostRun run = HostRun.Run("wait 3\n" + mayan + "press Jungle/PlayButton\nwait 5\npress HelpCloseButton\npress SpinButton\nwait 6\npress SpinButton\npress SpinButton\nwait 6\nkey Escape\nwait 3\n" + mayan + "press QuestButton\nshow\n",
             ("SLOTS_RESOURCES", resources));
         JsonElement user = run.SavedUser;
         Assert.Equal(4, user.GetProperty("Stats").GetProperty("SpinCount").GetInt32());
@@ -26,7 +26,9 @@ public class SlipTests
         Assert.Equal(1, Resource(user, "Concurrent_Loss"));
         Assert.Equal(20, Resource(user, "Single_Spin_Absolute"));
         Assert.Equal(4, Resource(user, "Single_Spin_Multiplier"));
-        Assert.Equal(7.5, Resource(user, "Single_Spin_Diamonds"));
+        // every spin brings 7.5 diamonds, which the Diamond Hunter quest counts over all spins
+        Assert.Equal(30, Resource(user, "Single_Spin_Diamonds"));
+        Assert.Matches(@"QuestRow\(Clone\)(#\d+)?/Text0 = ""Diamond Hunter I""\n.*Text1 = .*\n.*Text2 = ""30 / 500""", run.Out);
     }
 
     [Fact]

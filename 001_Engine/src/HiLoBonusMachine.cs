@@ -23,8 +23,8 @@ namespace Engine
         }
 
         /// <summary>
-        /// Weighted draw of how many guesses this round allows (the last of them misses),
-        /// returning that result's Step.
+        /// Weighted draw of how many correct guesses this round allows, returning that result's
+        /// Step.
         /// </summary>
         public int GetTotalPicks()
         {

@@ -422,7 +422,7 @@ public class AwardWinningsGameState : SlotsGameState
 		}
 		
 		// Track the remaining non wincredit exp for FTUE win events.
-		UserManager.Instance.SetQuestResource("Single_Spin_Diamonds", expTotal, false);
+		UserManager.Instance.SetQuestResource("Single_Spin_Diamonds", expTotal);
 		
 		return ret;
 	}

@@ -319,13 +319,14 @@ public class ResultHiLoState : BonusState
 
     public override void EnterState()
     {
-        // The last pick always fails and the one before it draws a centered card (4-12) for a
-        // logical guess, so Fail has cards on both sides; with TotalSteps 5, index 4 and index 3.
-        if (StepCount + 1 == TotalSteps)
+        // TotalSteps is how many correct guesses the round allows: the last of them draws a
+        // centered card (4-12) for a logical guess, so the guess after it, which always fails,
+        // has cards on both sides; with TotalSteps 5, index 4 and index 5.
+        if (StepCount == TotalSteps)
         {
             Success = (Machine as HiLoBonusMachine).GetNextValue(CurValue, Choice, HiLoNextFilter.Fail, out CurValue);
         }
-        else if (StepCount + 1 == TotalSteps - 1)
+        else if (StepCount + 1 == TotalSteps)
         {
             Success = (Machine as HiLoBonusMachine).GetNextValue(CurValue, Choice, HiLoNextFilter.LogicalOnlyCentered, out CurValue);
         }
