@@ -173,7 +173,6 @@ static class Machines
         {
             PickRandomBonusView pick = (PickRandomBonusView)view;
             pick.Items = Make.Many<tk2dUIItem>(go, "Item", 12);
-            pick.RewardScale = 1;
             pick.ResultPrefab = Make.Prefab(() =>
             {
                 GameObject result = Make.Obj("Result");
@@ -203,7 +202,7 @@ static class Machines
             wheel.Spinner = Make.Child<WheelSpinner>(go, "Spinner");
             wheel.Spinner.NumberPrefab = Make.Prefab<tk2dTextMesh>("Number");
             DragArea(wheel.Spinner.gameObject, new Vector3(800, 800, 1));
-            wheel.StepPrefab = Make.Prefab<WheelBonusStep>("Step", s => s.gameObject.AddComponent<tk2dSlicedSprite>());
+            wheel.StepPrefab = Make.Prefab<WheelBonusStep>("Step", s => s.gameObject.AddComponent<tk2dSlicedSprite>().SetSprite("Step"));
             wheel.FirstStepPosition = new Vector3(-300, -300, 0);
             wheel.StepOffset = new Vector3(0, 50, 0);
         }

@@ -49,7 +49,7 @@ static class Scenes
         ui.DoubleOrNothingButton = Make.Child<tk2dUIItem>(slotUI, "DoubleOrNothingButton");
         ui.WatchToEarnButton = Make.Child<tk2dUIItem>(slotUI, "WatchToEarnButton", false);
         ui.MoreGamesButton = Make.Child<tk2dUIItem>(slotUI, "MoreGamesButton");
-        Make.Add<MoreGamesButton>(ui.MoreGamesButton.gameObject).Placement = "MoreGames";
+        Make.Add<MoreGamesButton>(ui.MoreGamesButton.gameObject);
 
         ui.TransitionDialog = Make.Obj("TransitionDialog", cam, false);
         Make.Button(ui.TransitionDialog, "TransitionButton", ui.UITransitionConfirm);
@@ -78,7 +78,7 @@ static class Scenes
         // dialogs the lobby opens too: on the root, which stays active
         ui.PurchaseDialog = Make.Child<PurchaseDialog>(root, "PurchaseDialog");
         ui.PurchaseDialog.Content = Make.Obj("Content", ui.PurchaseDialog.gameObject, false);
-        ui.PurchaseDialog.Rows = new PurchaseButton[5];
+        ui.PurchaseDialog.Rows = new PurchaseButton[6];
         for (int i = 0; i < ui.PurchaseDialog.Rows.Length; i++)
         {
             ui.PurchaseDialog.Rows[i] = Make.Child<PurchaseButton>(ui.PurchaseDialog.Content, "Row" + i);
@@ -89,7 +89,6 @@ static class Scenes
         ui.PurchaseDialog.BuyButton = Make.Child<tk2dUIItem>(ui.PurchaseDialog.Content, "BuyButton");
         ui.PurchaseDialog.CloseButton = Make.Child<tk2dUIItem>(ui.PurchaseDialog.Content, "CloseButton");
         ui.QuestDialog = Make.Child<QuestDialog>(root, "QuestDialog");
-        ui.QuestDialog.RowHeight = 60;
         ui.QuestDialog.RowPrefab = Make.Prefab(() =>
         {
             GameObject row = Make.Obj("QuestRow");
@@ -98,7 +97,6 @@ static class Scenes
         });
         ui.QuestCompleteDialog = Make.Child<QuestCompleteDialog>(root, "QuestCompleteDialog");
         ui.RateAppFlow = Make.Child<RateAppFlow>(root, "RateAppFlow");
-        ui.RateAppFlow.MinWinMultiplier = 10;
         ui.WatchToEarnDialog = Make.Child<WatchToEarnDialog>(root, "WatchToEarnDialog");
         ui.RedeemedCreditsDialog = Make.Child<RedeemedCreditsDialog>(root, "RedeemedCreditsDialog");
         ui.GiftDialog = Make.Child<GiftDialog>(root, "GiftDialog", false);
@@ -144,7 +142,9 @@ static class Scenes
         lobby.ModNotif = Make.Child<UserModNotif>(root, "UserModNotif", false);
         lobby.LoadTarget = Make.Child<LoadTarget>(null, "LoadTarget");
         Make.Child<CollectBonusDialog>(root, "CollectBonusDialog");
-        Make.Child<FBViralDialog>(root, "FBViralDialog").FlyupTextPrefab = lobby.FlyupTextPrefab;
+        FBViralDialog facebook = Make.Child<FBViralDialog>(root, "FBViralDialog");
+        facebook.FlyupTextPrefab = lobby.FlyupTextPrefab;
+        Make.Button(root, "FacebookButton", facebook.Open);
 
         List<BundleDescription> bundles = UserManager.Instance.User.LastBundleConfig.Bundles;
         bundles = number == 1 ? bundles.Take(FirstLobbyCards).ToList() : bundles.Skip(FirstLobbyCards).ToList();

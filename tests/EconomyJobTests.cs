@@ -45,6 +45,8 @@ public class EconomyJobTests
         string[] s = run.Screens;
         Assert.Equal("2,500,000", Shown(s[0], "UI/PurchaseDialog/Content/Row0/Final"));
         Assert.Equal("$4.99", Shown(s[0], "UI/PurchaseDialog/Content/Row4/Cost"));
+        // all six regular packs are listed
+        Assert.Equal("$1.99", Shown(s[0], "UI/PurchaseDialog/Content/Row5/Cost"));
         Assert.DoesNotContain("FailedNotice", s[0]);
         Assert.Equal("buy_bar_select", Shown(s[1], "UI/PurchaseDialog/Content/Row4/Bar"));
         Assert.Contains("UI/PurchaseDialog/Content/FailedNotice/SupportButton = <button>", s[1]);
@@ -183,13 +185,32 @@ public class EconomyJobTests
         Directory.Delete(save, true);
     }
 
-    // ---- in this process: what only a test may do, and the dialog nothing opens ----
+    [Fact]
+    public void TheFacebookDialogPaysForLoggingInLikingAndInvitingOnce()
+    {
+        // an account that likes the fan page, with two friends without the game whom the first request dialog invites;
+        // the like is seen when the dialog opens again
+        string account = File("fb.json", "{ \"userId\": \"1001\", \"likes\": [\"" + UserManager.FAN_PAGE_ID + "\"], \"requestPicks\": [[\"2\", \"3\"]],"
+            + " \"friends\": [{ \"id\": \"2\", \"first_name\": \"Bo\", \"installed\": false }, { \"id\": \"3\", \"first_name\": \"Cy\", \"installed\": false }] }");
+        string again = "press FBViralDialog/Content/CloseButton\npress FacebookButton\nwait 1\nshow\n";
+        HostRun run = HostRun.Run("wait 3\npress FacebookButton\nshow\npress LogInButton\nwait 1\nshow\npress LikeButton\nwait 1\n" + again
+            + "press InviteButton\nwait 1\nshow\n" + again + "wait 5\n", ("SLOTS_FACEBOOK", account));
+        string[] s = run.Screens;
+        Func<int, string, string> shown = (i, name) => Shown(s[i], "Lobby/FBViralDialog/Content/" + name);
+        Assert.Equal(("2,000", "1,000", "50,000"), (shown(0, "LogInRewardAmount"), shown(0, "LikeRewardAmount"), shown(0, "FriendRewardAmount")));
+        Assert.Equal(new[] { "facebookconnect", "done", "done", "done", "done" }, s.Select((_, i) => shown(i, "LogInButton")));
+        Assert.Equal(new[] { "like", "like", "done", "done", "done" }, s.Select((_, i) => shown(i, "LikeButton")));
+        Assert.Equal(new[] { "invitefriends", "invitefriends", "invitefriends", "done", "done" }, s.Select((_, i) => shown(i, "InviteButton")));
+        Assert.Contains("OpenURL: https://www.facebook.com/" + UserManager.FAN_PAGE_ID + "?ref=app", run.Log);
+        // log in 2,000, like 1,000 and the invite bounty of 50 for each friend, once
+        Assert.Equal(1000 + 2000 + 1000 + 100, Credits(run.SavedUser));
+    }
+
+    // ---- in this process: what only a test may do ----
 
     static bool started;
 
-    /// <summary>The game in this process, up to the lobby, once (its singletons can't start twice);
-    /// logged out of Facebook, with an account that likes the fan page and two friends without the game,
-    /// whom the player invites in the first request dialog.</summary>
+    /// <summary>The game in this process, up to the lobby, once (its singletons can't start twice).</summary>
     static void Lobby()
     {
         GameConfig.Instance.LoadConfig(Workbooks.Res("Game")); // other tests load their own
@@ -197,11 +218,8 @@ public class EconomyJobTests
         started = true;
         string dir = Path.Combine(Path.GetTempPath(), "economy-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
-        System.IO.File.WriteAllText(Path.Combine(dir, "fb.json"), "{ \"userId\": \"1001\", \"likes\": [\"" + UserManager.FAN_PAGE_ID + "\"], \"requestPicks\": [[\"2\", \"3\"]],"
-            + " \"friends\": [{ \"id\": \"2\", \"first_name\": \"Bo\", \"installed\": false }, { \"id\": \"3\", \"first_name\": \"Cy\", \"installed\": false }] }");
         Settings.ResourcesFolder = Path.Combine(Workbooks.Root, "002_Engine", "Resources");
         Settings.SaveFolder = dir;
-        Settings.FacebookFile = Path.Combine(dir, "fb.json");
         Player.EchoLog = false;
         Scenes.Register();
         Machines.Register();
@@ -234,38 +252,5 @@ public class EconomyJobTests
         Assert.True(user.Stats.PayerStatus);
         Assert.Equal((4.99, 4.99, 1), (user.Stats.SumPurchases, user.Stats.FirstPurchasePrice, user.Stats.TotalTransactions));
         Assert.Equal(12000, user.Stats.CreditInflow["purchase"]);
-    }
-
-    [Fact]
-    public void TheFacebookDialogPaysForLoggingInLikingAndInvitingOnce()
-    {
-        Lobby();
-        User user = UserManager.Instance.User;
-        double credits = user.Credits;
-        FBViralDialog dialog = UnityEngine.Object.FindObjectOfType<FBViralDialog>();
-        dialog.Open();
-        Func<string, string> text = name => Tk2d.Text(Find("FBViralDialog", name).GetComponent<tk2dTextMesh>());
-        Func<string, string> sprite = name => Tk2d.SpriteName(Find("FBViralDialog", name).GetComponent<tk2dSprite>());
-        Assert.Equal(("2,000", "1,000", "50,000"), (text("LogInRewardAmount"), text("LikeRewardAmount"), text("FriendRewardAmount")));
-        Assert.Equal("facebookconnect", sprite("LogInButton"));
-        Press("FBViralDialog", "LogInButton");
-        Assert.Equal(credits + 2000, user.Credits);
-        Assert.Equal("done", sprite("LogInButton"));
-        // the fan page opens; the like is seen when the game resumes
-        Press("FBViralDialog", "LikeButton");
-        Assert.Equal("https://www.facebook.com/" + UserManager.FAN_PAGE_ID + "?ref=app", Player.OpenedUrls.Last());
-        Player.ApplicationPause(false);
-        Player.Run(1);
-        Assert.Equal(credits + 3000, user.Credits);
-        Assert.Equal("done", sprite("LikeButton"));
-        // both friends are invited in one request and pay the invite bounty (50 each); none is left to invite
-        Assert.Equal("invitefriends", sprite("InviteButton"));
-        Press("FBViralDialog", "InviteButton");
-        Assert.Equal(credits + 3100, user.Credits);
-        Assert.Equal(2, user.GetResource("Invites_Sent").Count);
-        Assert.Equal("done", sprite("InviteButton"));
-        dialog.Open();
-        Player.Run(1);
-        Assert.Equal(credits + 3100, user.Credits);
     }
 }

@@ -14,7 +14,6 @@ public class PurchasePackage
         BonusPercent = bonusPercent;
         CostCents = costCents;
         Order = order;
-        StorePrice = storePrice;
     }
 
     /// <summary>
@@ -31,10 +30,4 @@ public class PurchasePackage
     public float CostCents { get; private set; }
 
     public int Order { get; private set; }
-
-    /// <summary>
-    /// The price the store quotes for the product; every catalogue entry passes 0 (not known), so
-    /// CostCents is the price to show.
-    /// </summary>
-    public double StorePrice { get; private set; }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the ad networks behind AdManager (interstitials, sale ads, rewarded videos, offer wall): answers only
 // from a local settings file and invents nothing; an ad "shown" is a line in the log.
 //
-// The file is named by StandIns.Settings.AdsFile (SLOTS_ADS) and read at first use (again after Reset). None or
+// The file is named by StandIns.Settings.AdsFile (SLOTS_ADS) and read at first use. None or
 // missing: no ad, no video, no points. Its shape:
 //   { "interstitials": true,     // the networks have a full-screen ad to show on an ad hook
 //     "saleBuy": false,          // the player taps "buy" in a shown sale ad
@@ -90,12 +90,6 @@ public static class AdNetworks
                 Debug.Log("[Ads] offer wall pays " + points + " points");
             onPoints(points);
         });
-    }
-
-    /// <summary>StandIns (host/tests): forget what was read, so the next call reads StandIns.Settings.AdsFile again.</summary>
-    public static void Reset()
-    {
-        loaded = false;
     }
 
     private static void Load()

@@ -11,7 +11,7 @@ public static class ELANManager
     {
         int id = forcedId > 0 ? forcedId : StandIns.Notifications.NextId++;
         StandIns.Notifications.Scheduled.RemoveAll(n => n.Id == id);
-        StandIns.Notifications.Scheduled.Add(new StandIns.Notifications.Notification(id, title, subtitle, DateTime.UtcNow.AddSeconds(delaySeconds)));
+        StandIns.Notifications.Scheduled.Add(new StandIns.Notifications.Notification(id, DateTime.UtcNow.AddSeconds(delaySeconds)));
         Debug.Log("[Notifications] scheduled #" + id + " in " + delaySeconds + " s: " + title + " / " + subtitle);
         return id;
     }
@@ -19,7 +19,6 @@ public static class ELANManager
     public static void CancelLocalNotification(int id)
     {
         int removed = StandIns.Notifications.Scheduled.RemoveAll(n => n.Id == id);
-        StandIns.Notifications.Cancelled.Add(id);
         Debug.Log("[Notifications] cancelled #" + id + (removed > 0 ? "" : " (none scheduled)"));
     }
 
@@ -27,8 +26,6 @@ public static class ELANManager
     public static void CancelAllFiredNotifs()
     {
         DateTime now = DateTime.UtcNow;
-        foreach (StandIns.Notifications.Notification n in StandIns.Notifications.Scheduled.FindAll(n => n.Due <= now))
-            StandIns.Notifications.Cancelled.Add(n.Id);
         int removed = StandIns.Notifications.Scheduled.RemoveAll(n => n.Due <= now);
         Debug.Log("[Notifications] cancelled all fired (" + removed + ")");
     }

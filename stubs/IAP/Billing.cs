@@ -17,13 +17,6 @@ namespace StandIns
             approveNext = true;
         }
 
-        /// <summary>TESTS ONLY: forgets an unused approval and every owned product.</summary>
-        public static void Reset()
-        {
-            approveNext = false;
-            Owned.Clear();
-        }
-
         internal static bool TakeApproval()
         {
             bool approved = approveNext;

@@ -53,20 +53,6 @@ public static class LeaderboardService
             Debug.Log("[Leaderboard] showing " + leaderboard + ": no scores yet");
     }
 
-    /// <summary>StandIns (host/tests): the scores reported to a leaderboard, in order; empty if none.</summary>
-    public static List<long> Scores(string leaderboard)
-    {
-        List<long> list;
-        return scores.TryGetValue(leaderboard, out list) ? new List<long>(list) : new List<long>();
-    }
-
-    /// <summary>StandIns (host/tests): sign out and forget every score.</summary>
-    public static void Reset()
-    {
-        signedIn = false;
-        scores.Clear();
-    }
-
     private static long Best(List<long> list)
     {
         long best = long.MinValue;

@@ -12,7 +12,7 @@
 //     "friends": [ { "AccountId": "t2", "FirstName": "Bo", "LastName": "Chan", "ProfilePhotoUrl": "",
 //                    "AppInstalled": true, "SupportedPlatforms": ["ANDROID", "IOS"] } ] }
 // Each call answers by SendMessage(callbackName, reply) to the GameObject named at init, one frame later, with a reply
-// that Response reads. Calls and replies are written to the log; sent messages are kept in StandIns.Tango.Sent.
+// that Response reads. Calls and replies are written to the log.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -62,7 +62,6 @@ namespace TangoSDK
 
         public void installTango()
         {
-            StandIns.Tango.InstallRequests++;
             Debug.Log("[Tango] installTango: the store page would open");
         }
 
@@ -95,7 +94,6 @@ namespace TangoSDK
 
         public void sendMessageToRecipients(List<string> recipients, string title, string imageUrl, string description, Dictionary<Platform, MessagingAction> actions, string callbackName)
         {
-            StandIns.Tango.Sent.Add(new StandIns.Tango.Message(recipients, title, imageUrl, description, actions));
             string links = "";
             foreach (KeyValuePair<Platform, MessagingAction> action in actions)
                 links += " " + action.Key + "=" + action.Value.Url;

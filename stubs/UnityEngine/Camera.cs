@@ -1,11 +1,10 @@
 // Stand-in for Unity (UnityEngine.Camera): no rendering. ScreenPointToRay maps a screen pixel to a
-// ray straight into the scene (+z) at the camera's position plus (pixel - screen centre) * its
-// world units per pixel (1 unless the host sets it with StandIns.Player.SetUnitsPerPixel).
+// ray straight into the scene (+z) at the camera's position plus (pixel - screen centre), one world
+// unit per pixel.
 namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        internal float unitsPerPixel = 1f;
         internal RenderTexture m_targetTexture;
         internal TransparencySortMode m_transparencySortMode;
         internal int renders;
@@ -26,8 +25,8 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 position)
         {
             Vector3 c = transform.position;
-            return new Ray(new Vector3(c.x + (position.x - Screen.width * 0.5f) * unitsPerPixel,
-                                       c.y + (position.y - Screen.height * 0.5f) * unitsPerPixel, c.z),
+            return new Ray(new Vector3(c.x + (position.x - Screen.width * 0.5f),
+                                       c.y + (position.y - Screen.height * 0.5f), c.z),
                            new Vector3(0, 0, 1));
         }
     }

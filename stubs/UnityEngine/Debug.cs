@@ -1,5 +1,5 @@
-// Stand-in for Unity (UnityEngine.Debug): writes the game's log lines to standard error (and to
-// StandIns.Player.Log, which the host and tests may read).
+// Stand-in for Unity (UnityEngine.Debug): writes the game's log lines to standard error (unless
+// StandIns.Player.EchoLog is off).
 using System;
 
 namespace UnityEngine

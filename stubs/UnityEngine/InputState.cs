@@ -42,14 +42,6 @@ namespace StandIns
             pendingKeys.Add(key);
         }
 
-        internal void Reset()
-        {
-            pendingKeys.Clear();
-            keysDown.Clear();
-            pendingDown = pendingUp = held = touching = false;
-            touches = new Touch[0];
-        }
-
         internal void BeginFrame()
         {
             keysDown = pendingKeys;

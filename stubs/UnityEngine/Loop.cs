@@ -873,34 +873,6 @@ namespace StandIns
             }
         }
 
-        /// <summary>Destroys every live object (kept ones too) and forgets all state: clock, scenes, queues, input.</summary>
-        internal static void Reset()
-        {
-            ProcessDestroyQueue();
-            foreach (GameObject root in LiveRoots())
-            {
-                DestroyGameObject(root);
-            }
-            live.Clear();
-            liveObjects.Clear();
-            pendingStart.Clear();
-            toAwaken.Clear();
-            waiting.Clear();
-            endOfFrame.Clear();
-            invokes.Clear();
-            destroyQueue.Clear();
-            downloads.Clear();
-            sceneNames.Clear();
-            sceneBuilds.Clear();
-            asyncLoads.Clear();
-            loadedLevel = -1;
-            pendingLoad = -1;
-            time = 0;
-            deltaTime = 0;
-            frame = 0;
-            input.Reset();
-        }
-
         // ---- downloads ----
 
         internal static void StartDownload(WWW www)

@@ -1,7 +1,6 @@
 // Stand-in for Unity (host-facing side, not part of Unity): what the host and tests call to drive
 // the engine stand-in - register scenes and prefabs, build objects, step frames on the virtual
-// clock, feed touches and keys, resume or quit the app, and read what the game logged, opened or
-// asked for.
+// clock, feed touches and keys, resume or quit the app, and read what the game opened or asked for.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,12 +12,6 @@ namespace StandIns
     {
         static readonly Dictionary<string, Func<GameObject>> prefabBuilds = new Dictionary<string, Func<GameObject>>();
         static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
-
-        /// <summary>Every line the game logged (Debug.Log/LogError, and exceptions caught in its messages).</summary>
-        public static readonly List<string> Log = new List<string>();
-
-        /// <summary>Exceptions thrown by the game's messages, coroutines and callbacks (logged and swallowed, as Unity does).</summary>
-        public static readonly List<Exception> Exceptions = new List<Exception>();
 
         /// <summary>Whether log lines are also written to standard error (default true).</summary>
         public static bool EchoLog = true;
@@ -61,21 +54,6 @@ namespace StandIns
             finally
             {
                 Loop.EndAsset();
-            }
-        }
-
-        /// <summary>Makes live objects as a scene does: the Awake/OnEnable of what build adds come
-        /// after it returns (so fields can be set first).</summary>
-        public static void Build(Action build)
-        {
-            Loop.BeginBuild();
-            try
-            {
-                build();
-            }
-            finally
-            {
-                Loop.EndBuild();
             }
         }
 
@@ -132,21 +110,6 @@ namespace StandIns
             return prefab;
         }
 
-        /// <summary>Starts over (for tests): destroys every live object, kept ones too, and forgets the
-        /// scenes, prefabs, loaded resources, asset cache, clock, queues, input, log and requests.</summary>
-        public static void Reset()
-        {
-            Loop.Reset();
-            prefabBuilds.Clear();
-            prefabs.Clear();
-            Resources.Forget();
-            Caching.CleanCache();
-            Log.Clear();
-            Exceptions.Clear();
-            OpenedUrls.Clear();
-            QuitRequested = false;
-        }
-
         // ---- frames ----
 
         /// <summary>Runs one frame: advances Time.time by Settings.FrameStep, then input, downloads,
@@ -167,9 +130,6 @@ namespace StandIns
             }
             while (Loop.time < end);
         }
-
-        /// <summary>The number of frames run.</summary>
-        public static long FrameCount { get { return Loop.frame; } }
 
         // ---- input ----
 
@@ -282,17 +242,6 @@ namespace StandIns
             return path;
         }
 
-        /// <summary>Whether the object or component is live: not destroyed and not part of a prefab.</summary>
-        public static bool IsLive(Object obj)
-        {
-            if (obj == null)
-            {
-                return false;
-            }
-            GameObject go = obj as GameObject ?? (obj is Component ? ((Component)obj).gameObject : null);
-            return go != null && !go.asset;
-        }
-
         /// <summary>Sets the object's layer (e.g. 8 for the colliders that start a reel drag).</summary>
         public static void SetLayer(GameObject go, int layer)
         {
@@ -304,12 +253,6 @@ namespace StandIns
         {
             collider.center = center;
             collider.size = size;
-        }
-
-        /// <summary>How many world units one screen pixel spans for the camera (default 1).</summary>
-        public static void SetUnitsPerPixel(Camera camera, float unitsPerPixel)
-        {
-            camera.unitsPerPixel = unitsPerPixel;
         }
 
         /// <summary>The object's audio sources that are playing a clip now.</summary>
@@ -327,17 +270,10 @@ namespace StandIns
             return playing;
         }
 
-        /// <summary>A sound of that name and length (no samples), for a scene's or prefab's fields.</summary>
-        public static AudioClip Clip(string name, float length)
-        {
-            return new AudioClip(name, length);
-        }
-
         // ---- log ----
 
         internal static void WriteLog(string line)
         {
-            Log.Add(line);
             if (EchoLog)
             {
                 Console.Error.WriteLine(line);
@@ -346,7 +282,6 @@ namespace StandIns
 
         internal static void LogException(Exception e)
         {
-            Exceptions.Add(e);
             WriteLog("Exception: " + e);
         }
     }

@@ -45,11 +45,6 @@ namespace UnityEngine
             return asset;
         }
 
-        internal static void Forget()
-        {
-            loaded.Clear();
-        }
-
         public static AsyncOperation UnloadUnusedAssets()
         {
             return new AsyncOperation { m_progress = 1f, done = true };

@@ -1,5 +1,5 @@
 // Stand-in for 2D Toolkit: the host-facing side (not part of tk2d) - what the host and tests use to
-// click UI items, read what sprites and text meshes show, and give scenes collections and clips.
+// click UI items and read what sprites and text meshes show.
 using UnityEngine;
 
 namespace StandIns
@@ -42,35 +42,6 @@ namespace StandIns
         public static float ClipWidth(tk2dClippedSprite sprite)
         {
             return sprite.Clip.width;
-        }
-
-        /// <summary>Adds a sprite of that name and size (local units) to a collection.</summary>
-        public static void AddSprite(tk2dSpriteCollectionData collection, string name, float width, float height)
-        {
-            collection.spriteDefinitions.Add(new tk2dSpriteDefinition { name = name, size = new Vector2(width, height) });
-        }
-
-        /// <summary>Adds a clip to a library: the sprite name of each frame (none: a blank clip of
-        /// frameCount frames), its frames per second, and whether it loops (else it plays once).</summary>
-        public static tk2dSpriteAnimationClip AddClip(tk2dSpriteAnimation library, string name, float fps, bool loop, int frameCount, params string[] frames)
-        {
-            tk2dSpriteAnimationClip clip = new tk2dSpriteAnimationClip { name = name, fps = fps, loop = loop, frames = frames ?? new string[0] };
-            clip.frameCount = clip.frames.Length > 0 ? clip.frames.Length : frameCount;
-            library.clips.Add(clip);
-            return clip;
-        }
-
-        /// <summary>Gives an animator its library and the index of its default clip there (PlayFrom plays it).</summary>
-        public static void SetLibrary(tk2dSpriteAnimator animator, tk2dSpriteAnimation library, int defaultClipId)
-        {
-            animator.SetLibrary(library);
-            animator.defaultClipId = defaultClipId;
-        }
-
-        /// <summary>The clip an animator is playing, or null when it is not playing.</summary>
-        public static tk2dSpriteAnimationClip Playing(tk2dSpriteAnimator animator)
-        {
-            return animator.Playing;
         }
     }
 }

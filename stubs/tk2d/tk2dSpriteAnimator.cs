@@ -2,7 +2,7 @@
 // showing each frame's sprite name on the sprite of its GameObject (when the clip names frames); a
 // clip played once stops after frames/fps seconds and AnimationCompleted is called. With no library
 // set, an empty one is added to its GameObject on first use. PlayFrom plays the default clip (the
-// library's first unless the host chose another), or nothing when the library has no clips.
+// library's first), or nothing when the library has no clips.
 using System;
 using UnityEngine;
 
@@ -11,7 +11,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
     public Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip> AnimationCompleted;
 
     tk2dSpriteAnimation library;
-    internal int defaultClipId;
     tk2dSpriteAnimationClip playing;
     float clipTime;
     float clipFps;
@@ -23,16 +22,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
             if (library == null) library = gameObject.AddComponent<tk2dSpriteAnimation>();
             return library;
         }
-    }
-
-    internal void SetLibrary(tk2dSpriteAnimation newLibrary)
-    {
-        library = newLibrary;
-    }
-
-    internal tk2dSpriteAnimationClip Playing
-    {
-        get { return playing; }
     }
 
     /// <summary>Plays the clip from clipStartTime seconds in, at overrideFps frames a second (the clip's own rate when 0).</summary>
@@ -48,7 +37,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
     public void PlayFrom(float clipStartTime)
     {
         tk2dSpriteAnimation lib = Library;
-        if (defaultClipId >= 0 && defaultClipId < lib.clips.Count) Play(lib.clips[defaultClipId], clipStartTime, 0);
+        if (lib.clips.Count > 0) Play(lib.clips[0], clipStartTime, 0);
     }
 
     void Update()
