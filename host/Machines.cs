@@ -128,7 +128,8 @@ static class Machines
         GameObject reels = Make.Obj("ReelArea", view.Content);
         reels.transform.localPosition = new Vector3(ReelRect.x + ReelRect.z / 2, ReelRect.y - ReelRect.w / 2, 0);
         DragArea(reels, new Vector3(ReelRect.z, ReelRect.w, 1));
-        view.ReelPrefab = Make.Prefab(() => { GameObject reel = Make.Obj("Reel"); reel.AddComponent<ReelView>(); return reel; });
+        // a reel is touched by a touch on it or by pressing it (its UI item)
+        view.ReelPrefab = Make.Prefab(() => { GameObject reel = Make.Obj("Reel"); reel.AddComponent<tk2dUIItem>().OnDown += reel.AddComponent<ReelView>().Touched; return reel; });
         view.DooberSpawnerPrefab = Make.Prefab(() =>
         {
             GameObject spawner = Make.Obj("DooberSpawner");

@@ -106,8 +106,9 @@ public class FeatureJobTests
     [Fact]
     public void DoubleOrNothingDoublesTakesAndLoses()
     {
-        // every spin pays 40 (3 x Ten on 20 lines); a new player's first red/black bet wins (DON experiment 1)
-        string gamble = "press CollectButton\npress DoubleOrNothingButton\nwait 3\nshow\n";
+        // every spin pays 40 (3 x Ten on 20 lines); a new player's first red/black bet wins (DON experiment 1);
+        // a bet pressed while the screen fades in is not taken
+        string gamble = "press CollectButton\npress DoubleOrNothingButton\nwait 1.5\npress RedButton\nwait 1.5\nshow\n";
         HostRun run = Play("Jungle", "wait 20\n" + gamble + "press RedButton\nwait 4\nshow\npress TakeButton\nwait 1\nshow\nwait 10\n"
             + "press SpinButton\nwait 30\n" + gamble + Steps("press HeartButton\nwait 4\nshow\n", 5) + "wait 10\npress MenuButton\nshow\npress MuteMusic\nshow\n",
             ("SlotMachineConfigs/Jungle", "FeatureJungleWin"));

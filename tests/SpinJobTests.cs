@@ -56,14 +56,24 @@ public class SpinJobTests
     [Fact]
     public void AFlickDownTheReelsSpinsThemAndASecondPressStopsThemEarly()
     {
-        // a slow drag springs back; after the flick's win the second press ends its display, the third spins,
-        // and at 0.8 s the first reel would only start to stop
-        HostRun run = HostRun.Run(Jungle + "drag 512 400 512 350 1\nwait 2\nshow\ndrag 512 500 512 150 0.1\nwait 8\nshow\n" +
+        // a slow drag and a fast one up spring back, and the flick after them spins; after its win the second press
+        // ends its display, the third spins, and at 0.8 s the first reel would only start to stop
+        HostRun run = HostRun.Run(Jungle + "drag 512 400 512 350 1\nwait 2\nshow\ndrag 512 150 512 500 0.2\nwait 2\ndrag 512 500 512 150 0.2\nwait 8\nshow\n" +
             "press SpinButton\npress SpinButton\nwait 0.3\npress SpinButton\nwait 0.4\nshow\n", ("SLOTS_RESOURCES", Resources()));
         Assert.Equal("1,000.00", HostRun.Shown(run.Screens[0], "UI/Camera/CreditDisplay"));
         Assert.Equal("20", HostRun.Shown(run.Screens[1], "UI/Camera/WinDisplay"));
         Assert.Equal("1,015.00", HostRun.Shown(run.Screens[1], "UI/Camera/CreditDisplay"));
         AtRestOnTheStrip(run.Screens[2]);
+    }
+
+    [Fact]
+    public void TouchingAReelStopsItAtOnce()
+    {
+        // 0.3 s into a spin the fifth reel is pressed and the fourth tapped: both rest while the third, due to
+        // stop 0.5 s after the press, still spins
+        HostRun run = HostRun.Run(Jungle + "press SpinButton\nwait 0.3\npress MainSlot/Content/Reel(Clone)#5\ndrag 672 384 672 384 0.05\nwait 0.35\nshow\n",
+            ("SLOTS_RESOURCES", Resources()));
+        Assert.Equal(new[] { "jungle_tiger", null, null }, new[] { 2, 3, 4 }.Select(reel => Row(run.Screens[0], reel, 3)));
     }
 
     [Fact]

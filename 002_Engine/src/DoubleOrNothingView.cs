@@ -52,10 +52,11 @@ public class DoubleOrNothingView : ScreenBehavior, IBonusView
 
 	private void Choose(DoubleOrNothingColor color, DoubleOrNothingCard suit, bool take)
 	{
+		// A bet is taken only once DoubleOrNothingChoiceState listens (not while the screen fades in).
 		// The buttons come back with the next UpdatePrompts, so a bet is placed only once.
-		SetButtons(false);
 		if (OnAction != null)
 		{
+			SetButtons(false);
 			OnAction(new DoubleOrNothingAction() { DoubleSelection = color, QuadSelection = suit, TakeWinnings = take });
 		}
 	}

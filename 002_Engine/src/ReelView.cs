@@ -37,11 +37,6 @@ public class ReelView : MonoBehaviour
 
 	private enum ReelState { Idle, Spinning, Stopping }
 
-	// Used when the reel is not inside a SlotMachineView.
-	private const float DefaultSpeed = 20f;
-	private const float DefaultAccelerationTime = 0.2f;
-	private const float DefaultDecelerationTime = 0.5f;
-
 	private ReelState state = ReelState.Idle;
 	private float reelPosition;
 	private int direction = 1;
@@ -83,6 +78,20 @@ public class ReelView : MonoBehaviour
 
 	void Update()
 	{
+		// A touch that begins over the reel (its ray meets the machine's reel area there) touches it.
+		if (Input.touches.Length > 0 && Input.touches[0].phase == TouchPhase.Began)
+		{
+			RaycastHit hit;
+			if (Physics.Raycast(tk2dCamera.Instance.camera.ScreenPointToRay(Input.touches[0].position), out hit, Mathf.Infinity))
+			{
+				Vector3 point = hit.point - transform.position;
+				if (point.x >= 0 && point.x < Size.x && point.y <= 0 && point.y > -Size.y)
+				{
+					Touched();
+				}
+			}
+		}
+
 		if (state == ReelState.Spinning)
 		{
 			// Speeds up to (or down to, after ChangeReelSpeeds) the target over the acceleration time.
@@ -116,6 +125,15 @@ public class ReelView : MonoBehaviour
 	#region Spinning
 
 	/// <summary>
+	/// The reel is touched (a touch on it, or its UI item): the machine stops it now while it spins
+	/// (SlotMachineView.RaiseReelTouched).
+	/// </summary>
+	public void Touched()
+	{
+		Machine.RaiseReelTouched(Machine.Reels.IndexOf(this));
+	}
+
+	/// <summary>
 	/// Starts spinning; direction 1 moves the symbols down, -1 up. Animations stop, and overlays the
 	/// machine drops at the start of a spin go (sync-hidden reveals, melted-out sticky wilds).
 	/// </summary>
@@ -136,11 +154,9 @@ public class ReelView : MonoBehaviour
 		}
 		Refresh();
 
-		SlotConfig config = Config;
 		this.direction = direction;
-		float configured = config != null ? config.SpinningSpeed : 0;
-		targetSpeed = SpinSpeed > 0 ? SpinSpeed : (configured > 0 ? configured : DefaultSpeed);
-		accelerationTime = config != null ? config.AccelerationTime : DefaultAccelerationTime;
+		targetSpeed = SpinSpeed > 0 ? SpinSpeed : Config.SpinningSpeed;
+		accelerationTime = Config.AccelerationTime;
 		state = ReelState.Spinning;
 	}
 
@@ -166,8 +182,7 @@ public class ReelView : MonoBehaviour
 		stopPosition = Wrap(position);
 		landingAnticipation = anticipationSymbols;
 
-		SlotConfig config = Config;
-		stopTime = config != null ? config.DecelerationTime : DefaultDecelerationTime;
+		stopTime = Config.DecelerationTime;
 		if (instant || stopTime <= 0)
 		{
 			Land();
@@ -190,11 +205,7 @@ public class ReelView : MonoBehaviour
 		reelPosition = stopPosition;
 		Refresh();
 
-		SlotConfig config = Config;
-		if (config != null)
-		{
-			PlaySound(config.StopSound);
-		}
+		PlaySound(Config.StopSound);
 		for (int row = 0; row < VisibleSymbols; row++)
 		{
 			// HitSound steps through a "multi:" list on each read, so each landed symbol reads it once.
@@ -225,7 +236,7 @@ public class ReelView : MonoBehaviour
 		float end = (float)Math.Round(reelPosition) + amount;
 		HOTween.To(this, Math.Abs(amount), new TweenParms().Prop("ReelPosition", end).Ease(EaseType.EaseOutQuad).OnComplete(() => {
 			ReelPosition = Wrap((int)end);
-			if (isLargestShift && Config != null)
+			if (isLargestShift)
 			{
 				PlaySound(Config.StopSound);
 			}
@@ -654,7 +665,7 @@ public class ReelView : MonoBehaviour
 
 	private SlotConfig Config
 	{
-		get { return Machine != null ? Machine.Config : null; }
+		get { return Machine.Config; }
 	}
 
 	private tk2dSpriteAnimation AnimationLibrary

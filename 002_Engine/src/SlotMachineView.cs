@@ -181,6 +181,7 @@ public class SlotMachineView : ScreenBehavior
 				lastWorldTouch = hit.point;
 				dragging = true;
 				dragDelta = 0;
+				dragVelocity.Clear();
 
 				// Starting a drag clears any running win animations first, so the reels can move
 				// under clean symbols.
@@ -201,8 +202,6 @@ public class SlotMachineView : ScreenBehavior
 					avg += f;
 				}
 				// If no drag frame was recorded, dragVelocity is empty and this divides by zero.
-				// Entries left over from earlier drags are never cleared, so they also count
-				// toward this average.
 				avg /= dragVelocity.Count;
 				// The velocity is in reel heights per second. Multiplying by the visible symbol
 				// count turns it into symbols per second. For example, 1.5 reel heights/s with 3
