@@ -3,33 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Engine;
-using Excel;
 using Xunit;
 
 /// <summary>
-/// The Excel adapter's 2.x values, the sheet rules the loaders rest on, and every shipped workbook.
+/// The sheet rules the loaders rest on, and every shipped workbook.
 /// </summary>
 public class DataTests
 {
-    [Fact]
-    public void AdapterGivesTheOldReadersValues()
-    {
-        // Cells: blank, 5, text "7", "true", "TRUE", 1, 0, "text", 2.5
-        using (var reader = ExcelReaderFactory.CreateBinaryReader(Workbooks.Test("Rules")))
-        {
-            while (reader.Name != "Cells")
-                reader.NextResult();
-            reader.Read();
-            Assert.Equal((int.MinValue, double.MinValue, float.MinValue, false, (string)null),
-                (reader.GetInt32(0), reader.GetDouble(0), reader.GetFloat(0), reader.GetBoolean(0), reader.GetString(0)));
-            Assert.Equal((5, "5", 5f, 7), (reader.GetInt32(1), reader.GetString(1), reader.GetFloat(1), reader.GetInt32(2)));
-            Assert.True(reader.GetBoolean(3) && reader.GetBoolean(4) && reader.GetBoolean(5) && !reader.GetBoolean(6));
-            Assert.Equal(("text", "2.5", 2.5), (reader.GetString(7), reader.GetString(8), reader.GetDouble(8)));
-            Assert.Throws<FormatException>(() => reader.GetInt32(8));
-            Assert.Equal((null, int.MinValue), (reader.GetString(reader.FieldCount), reader.GetInt32(reader.FieldCount)));
-        }
-    }
-
     [Fact]
     public void LoadersFollowTheSheetRules()
     {

@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The economy and social jobs (issue 11, items 7-12): purchases, videos and the offer wall, Tango
+/// The economy and social jobs: purchases, videos and the offer wall, Tango
 /// gifts and invites, gift and reward links, quests, the leaderboard, cross-promotion, incentives,
 /// experiment overrides and the Facebook dialog. The link scheme and addresses come from
 /// PlatformConstants at run time.
@@ -179,7 +179,7 @@ public class EconomyJobTests
         Assert.Contains("scheduled #12000 in ", second.Log);
         Assert.Equal(4, second.SavedUser.GetProperty("PendingIncentives").GetArrayLength());
         Assert.Equal(500, Inflow(second.SavedUser, "Incentive"));
-        // the same user keeps the variants hashed from its id (J49)
+        // the same user keeps the variants hashed from its id
         Func<HostRun, string> experiments = r => r.Log.Split('\n').First(l => l.Contains("Event experiments"));
         Assert.Equal(experiments(first), experiments(second));
         Directory.Delete(save, true);

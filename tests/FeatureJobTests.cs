@@ -6,8 +6,8 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Bonus rounds, free spins, double or nothing and the themes' backgrounds through the host
-/// (issue 10), on forced workbooks: every machine opens at level 1 (FeatureBundles); reels 1-3 of
+/// Bonus rounds, free spins, double or nothing and the themes' backgrounds through the host,
+/// on forced workbooks: every machine opens at level 1 (FeatureBundles); reels 1-3 of
 /// each main machine hold only its trigger symbol, so every spin starts its bonus round or 3 free
 /// spins; the free-spin machines pay 3 x Ten on all 20 lines with a wild always in view on reel 3.
 /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 
 /// <summary>
 /// The start, the Tango sign-in, the lobby, choosing a machine, the lobby's network updates and the
-/// daily bonus, through the host (issue 11, items 1-6).
+/// daily bonus, through the host.
 /// </summary>
 public class LobbyJobTests
 {

@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// Level up, celebrations, paylines, out of credits, the menu, the rating prompt and watch-to-earn
-/// on a machine (issue 10), each played through the host on workbooks that force the outcome.
+/// on a machine, each played through the host on workbooks that force the outcome.
 /// </summary>
 public class MachineUiJobTests
 {

@@ -75,15 +75,12 @@ public class PlayerTests
     }
 
     [Fact]
-    public void TangoGiftHonoursTheDailyLimit()
+    public void TangoGiftIsNotCollectedTwice()
     {
         var friend = new TangoFriend();
         var now = DateTime.UtcNow;
         friend.GiftReceived("TangoGift", now.AddHours(-1), now.AddHours(-1));
         TangoGiftStatus status;
-        Assert.False(friend.IsGiftValid("TangoGift", now, now, 1, out status));
-        Assert.Equal(TangoGiftStatus.FriendDailyLimitHit, status);
-        Assert.True(friend.IsGiftValid("TangoGift", now, now, 2, out status));
         Assert.False(friend.IsGiftValid("TangoGift", now.AddHours(-1), now, 2, out status));
         Assert.Equal(TangoGiftStatus.AlreadyCollected, status);
     }

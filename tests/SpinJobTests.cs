@@ -3,7 +3,7 @@ using System.Text.Json;
 using Xunit;
 
 /// <summary>
-/// Issue 10, items 1-4: spinning a machine as a player does (J9-J13, J23), through the host, on forced
+/// Spinning a machine as a player does (spin, stop, flick, bet, autospin), through the host, on forced
 /// machines: SpinAlwaysWins (reels Tiger, Tiger, Tiger, Ten, Jack; two lines of 3 x Tiger = 2 x bet each)
 /// in place of Jungle, SpinNeverWins (Ten, Jack, Queen, King, Ace on one line) in place of Mayan, which
 /// SpinBundlesMayan1 opens at level 1.
