@@ -57,6 +57,7 @@ static class Machines
             TempleGatesFreespinTransition pick = Make.Child<TempleGatesFreespinTransition>(root, "FreeSpinTransition", false);
             pick.OptionButtons = Make.Many<tk2dUIItem>(pick.gameObject, "Option", 3);
             ((TempleGatesBGManager)manager).FreeSpinTransition = pick;
+            Scenes.InFront(pick.gameObject);
         }
         else if (manager is TreasureRoomBGManager)
         {
@@ -82,6 +83,7 @@ static class Machines
         game.Bonus = bonusView;
         game.Background = bg;
         game.HelpDialog = help;
+        Scenes.InFront(help.gameObject);
         game.DoubleOrNothingPrefab = Make.Prefab<DoubleOrNothingView>("DoubleOrNothing", d =>
         {
             d.ScreenType = "DoubleOrNothing";

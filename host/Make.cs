@@ -24,7 +24,8 @@ static class Make
     public static GameObject Obj(string name, GameObject parent = null, bool active = true)
     {
         GameObject go = new GameObject(name);
-        if (parent != null) go.transform.parent = parent.transform;
+        // at its parent's origin, as a scene lays its objects out in their parents' space
+        if (parent != null) { go.transform.parent = parent.transform; go.transform.localPosition = Vector3.zero; }
         if (!active) go.SetActive(false);
         return go;
     }

@@ -32,6 +32,7 @@ static class Scenes
         ui.Camera = Make.Add<Camera>(cam);
         Make.Add<tk2dCamera>(cam);
         ui.FlipCamera = Make.Child<Camera>(root, "FlipCamera");
+        ui.ModalBG = ModalBG(cam);
 
         GameObject slotUI = Make.Obj("SlotUI", cam);
         ui.SlotUI = new[] { slotUI };
@@ -109,6 +110,30 @@ static class Scenes
         tango.TangoAuthDialog = Make.Child<TangoAuthDialog>(root, "TangoAuthDialog", false);
         tango.MFSDialog = Make.Child<MFSDialog>(root, "MFSDialog", false);
         tango.MFSDialog.RowPrefab = Make.Prefab<MFSRow>("MFSRow", row => Make.Add<tk2dUIItem>(row.gameObject));
+        InFront(ui.TransitionDialog, ui.FreeSpinSummaryDialog, ui.BetReminderDialog, ui.LevelUpDialog.gameObject, ui.MenuDialog.gameObject,
+            ui.OutOfCreditsDialog.gameObject, ui.PurchaseDialog.gameObject, ui.QuestDialog.gameObject, ui.QuestCompleteDialog.gameObject,
+            ui.RateAppFlow.gameObject, ui.WatchToEarnDialog.gameObject, ui.RedeemedCreditsDialog.gameObject, ui.GiftDialog.gameObject,
+            tango.TangoAuthDialog.gameObject, tango.MFSDialog.gameObject);
+    }
+
+    /// <summary>A modal background: a collider over the screen that takes the touches behind it, hidden
+    /// until shown; at the depth UILogic gives its own under a dialog. The camera looks along +z: the
+    /// HUD, the lobby and the machine (z 0) are behind it, the dialogs (InFront) in front.</summary>
+    static GameObject ModalBG(GameObject parent)
+    {
+        GameObject bg = Make.Obj("ModalBG", parent, false);
+        bg.transform.localPosition = new Vector3(0, 0, -18.38f);
+        Player.SetCollider(bg.AddComponent<Collider>(), Vector3.zero, new Vector3(Screen.width, Screen.height, 0));
+        return bg;
+    }
+
+    /// <summary>Places dialogs in front of the modal background.</summary>
+    public static void InFront(params GameObject[] dialogs)
+    {
+        foreach (GameObject dialog in dialogs)
+        {
+            dialog.transform.localPosition = new Vector3(0, 0, -20);
+        }
     }
 
     static DooberEmitter Emitter(GameObject parent, string name, GameObject target)
@@ -131,6 +156,7 @@ static class Scenes
     {
         GameObject root = Make.Obj("Lobby");
         LobbyLogic lobby = Make.Add<LobbyLogic>(root, null, number == 1 ? "LastLobbyButton" : "NextLobbyButton");
+        lobby.ModalBG = ModalBG(root);
         lobby.LevelUI = Make.Child<LobbyLevelUI>(root, "LevelUI");
         lobby.CrossPromoSprite = Make.Child<tk2dUIItem>(root, "CrossPromoSprite", false);
         lobby.EarnButton = Make.Child<tk2dUIItem>(root, "EarnButton");
@@ -166,6 +192,8 @@ static class Scenes
             map.MapButtons[i] = MapPin(map.gameObject, bundle.Name + "Pin");
             map.ActionButtons[i] = MapPin(map.MapButtons[i].gameObject, bundle.Name + "Sign");
         }
+        InFront(lobby.NetworkIssuesDialog.gameObject, lobby.ModNotif.gameObject, root.GetComponentInChildren<CollectBonusDialog>().gameObject,
+            root.GetComponentInChildren<FBViralDialog>().gameObject);
     }
 
     static MapButton MapPin(GameObject parent, string name)

@@ -39,7 +39,7 @@ static class Shown
         }
     }
 
-    /// <summary>Prints each active text mesh's text, each active button, each active sprite's name,
+    /// <summary>Prints each active text mesh's text, each button a touch reaches, each active sprite's name,
     /// the width a clipped sprite shows (a bar), each active progress bar's value, each drawn payline
     /// trail and each sound playing, one a line: `path = "text"`, `path = <button>`, `path = [sprite]`,
     /// `path = <clip 0.50>`, `path = <bar 0.50>`, `path = ~x,y x,y ...~` (the points the line is laid
@@ -56,7 +56,7 @@ static class Shown
                 Console.WriteLine(o.Key + " = \"" + Tk2d.Text(text).Replace("\n", "\\n") + "\"");
             }
             tk2dUIItem item = o.Value.GetComponent<tk2dUIItem>();
-            if (item != null && item.enabled)
+            if (item != null && Tk2d.Touchable(item))
             {
                 Console.WriteLine(o.Key + " = <button>");
             }
@@ -90,7 +90,7 @@ static class Shown
         }
     }
 
-    /// <summary>The first active, enabled UI item whose object is named so or whose path is name or ends in "/" + name.
+    /// <summary>The first UI item a touch reaches whose object is named so or whose path is name or ends in "/" + name.
     /// None: prints the names of those there are.</summary>
     public static tk2dUIItem Button(string name)
     {
@@ -98,7 +98,7 @@ static class Shown
         foreach (KeyValuePair<string, GameObject> o in Active())
         {
             tk2dUIItem item = o.Value.GetComponent<tk2dUIItem>();
-            if (item == null || !item.enabled)
+            if (item == null || !Tk2d.Touchable(item))
             {
                 continue;
             }

@@ -43,7 +43,7 @@ public class FeatureJobTests
     }
 
     [Theory]
-    [InlineData("Jungle", "press Item{0}\nwait 1\nshow\n", 12, @"Bonus/WinningText = ""Winnings: {0}""", "Background = [M1_bonus]", "Background = [M1_background]")]
+    [InlineData("Jungle", "press Item{0}\nwait 1\nshow\npress CollectButton\n", 12, @"Bonus/WinningText = ""Winnings: {0}""", "Background = [M1_bonus]", "Background = [M1_background]")]
     [InlineData("GreatWall", "press HiButton\npress LoButton\nwait 1\nshow\n", 45, @"Bonus/Reward\d/Text = ""{0}""", "BackgroundParts/BonusMusic = (AdventureSlots_FarEast_TranquilMusic_Loop)", "BackgroundParts/SlotMusic = (AdventureSlots_FarEast_Ambience_Loop)")]
     [InlineData("Himalayas", "wait 12\nshow\ndrag 512 600 512 200 0.2\n", 3, @"Bonus/WinningText = ""Winnings: {0}""", "BackgroundParts/BonusMusic = (AdventureSlots_FarEast_TranquilMusic_Loop)", "BackgroundParts/SlotMusic = (AdventureSlots_FarEast_Ambience_Loop)")]
     [InlineData("ChineseGarden", "press BeginButton\nshow\npress NoDealButton\nshow\npress DealButton\nwait 1\nshow\n", 1, @"Bonus/OfferText = ""Deal! {0}""", "BackgroundParts/BonusMusic = (AdventureSlots_FarEast_TranquilMusic_Loop)", "BackgroundParts/SlotMusic = (AdventureSlots_FarEast_Ambience_Loop)")]
@@ -108,7 +108,7 @@ public class FeatureJobTests
     {
         // every spin pays 40 (3 x Ten on 20 lines); a new player's first red/black bet wins (DON experiment 1)
         string gamble = "press CollectButton\npress DoubleOrNothingButton\nwait 3\nshow\n";
-        HostRun run = Play("Jungle", "wait 20\n" + gamble + "press RedButton\nwait 4\nshow\npress TakeButton\nwait 1\nshow\nwait 10\n"
+        HostRun run = Play("Jungle", "wait 20\n" + gamble + "press RedButton\nwait 4\nshow\npress TakeButton\nwait 1\nshow\nwait 10\npress LaterButton\n"
             + "press SpinButton\nwait 30\n" + gamble + Steps("press HeartButton\nwait 4\nshow\n", 5) + "wait 10\npress MenuButton\nshow\npress MuteMusic\nshow\n",
             ("SlotMachineConfigs/Jungle", "FeatureJungleWin"));
         string[] screens = run.Screens;

@@ -68,7 +68,7 @@ public class LobbyJobTests
 
             // the saved player, 5 hours later, collects again and quits in a machine after a spin
             EditSaves(save, s => Regex.Replace(s, "\"LastCollection\": \"[^\"]*\"", "\"LastCollection\": \"" + DateTime.Now.AddHours(-5).ToString("o") + "\""));
-            HostRun second = HostRun.Run("wait 3\nshow\npress Lobby/CollectButton\nwait 7\nshow\npress Jungle/PlayButton\nwait 5\npress HelpCloseButton\npress SpinButton\nwait 10\n", ("SLOTS_SAVE", save));
+            HostRun second = HostRun.Run("wait 3\nshow\npress Lobby/CollectButton\nwait 7\nshow\npress QuestCompleteDialog/Content/CollectButton\npress Jungle/PlayButton\nwait 5\npress HelpCloseButton\npress SpinButton\nwait 10\n", ("SLOTS_SAVE", save));
             Assert.DoesNotContain("NEW USER", second.Log);
             Assert.Equal("button_bonus_collect", Shown(second, 0, "Lobby/CollectButton"));
             Assert.Equal("1,500.00", Shown(second, 0, "Lobby/CreditsText"));

@@ -104,6 +104,22 @@ public class MachineUiJobTests
     }
 
     [Fact]
+    public void ADialogTakesTheTouchesBehindIt()
+    {
+        // the quest dialog over the lobby, then the menu over the machine: what is behind them is
+        // neither listed nor pressed until they close
+        HostRun run = HostRun.Run("wait 3\npress Lobby/QuestButton\npress Jungle/PlayButton\nwait 5\nshow\npress CloseButton\n" + Enter
+            + "press MenuButton\npress SpinButton\nshow\npress CloseButton\npress SpinButton\nwait 10\n");
+        string[] s = run.Screens;
+        Assert.StartsWith("Lobby1", s[0]);
+        Assert.Contains("UI/QuestDialog/Content/CloseButton = <button>", s[0]);
+        Assert.DoesNotContain("Lobby/Jungle/PlayButton = <button>", s[0]);
+        Assert.Contains("UI/Camera/MenuDialog/CloseButton = <button>", s[1]);
+        Assert.DoesNotContain("SpinButton = <button>", s[1]);
+        Assert.Equal(1, run.SavedUser.GetProperty("Stats").GetProperty("SpinCount").GetInt32());
+    }
+
+    [Fact]
     public void AfterABonusAWatchedVideoPaysItsCredits()
     {
         // every spin starts the pick bonus, whose one prize is twice the bet; the Bundles experiments

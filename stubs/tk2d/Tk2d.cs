@@ -12,8 +12,8 @@ namespace StandIns
             return item.Down() && item.Up();
         }
 
-        /// <summary>A finger goes down on the item: raises OnDown when the item is enabled and its
-        /// GameObject active in the hierarchy. Returns whether it was raised.</summary>
+        /// <summary>A finger goes down on the item: raises OnDown when the touch reaches it (Touchable).
+        /// Returns whether it was raised.</summary>
         public static bool Hold(tk2dUIItem item)
         {
             return item.Down();
@@ -24,6 +24,13 @@ namespace StandIns
         public static bool Release(tk2dUIItem item)
         {
             return item.Up();
+        }
+
+        /// <summary>Whether a touch reaches the item: it is enabled, its GameObject active in the hierarchy,
+        /// and no collider lies in front of it (a modal background over the screen).</summary>
+        public static bool Touchable(tk2dUIItem item)
+        {
+            return item.Touchable();
         }
 
         /// <summary>The text a text mesh shows.</summary>
