@@ -46,7 +46,7 @@ public class FeatureJobTests
     [Theory]
     [InlineData("Jungle", "press Item{0}\nwait 1\nshow\npress CollectButton\n", 12, @"Bonus/WinningText = ""Winnings: {0}""", "Background = [M1_bonus]", "Background = [M1_background]")]
     [InlineData("GreatWall", "press HiButton\npress LoButton\nwait 1\nshow\n", 45, @"Bonus/Reward\d/Text = ""{0}""", "BackgroundParts/BonusMusic = (AdventureSlots_FarEast_TranquilMusic_Loop)", "BackgroundParts/SlotMusic = (AdventureSlots_FarEast_Ambience_Loop)")]
-    [InlineData("Himalayas", "wait 12\nshow\ndrag 512 600 512 200 0.2\n", 3, @"Bonus/WinningText = ""Winnings: {0}""", "BackgroundParts/BonusMusic = (AdventureSlots_FarEast_TranquilMusic_Loop)", "BackgroundParts/SlotMusic = (AdventureSlots_FarEast_Ambience_Loop)")]
+    [InlineData("Himalayas", "wait 12\nshow\ndrag 512 600 512 200 0.2\n", 3, @"Bonus/WinningText = ""Winnings: {0}""", "Bonus/Step(Clone) = [Step]", "BackgroundParts/SlotMusic = (AdventureSlots_FarEast_Ambience_Loop)")]
     [InlineData("ChineseGarden", "press BeginButton\nshow\npress NoDealButton\nshow\npress DealButton\nwait 1\nshow\n", 1, @"Bonus/OfferText = ""Deal! {0}""", "BackgroundParts/BonusMusic = (AdventureSlots_FarEast_TranquilMusic_Loop)", "BackgroundParts/SlotMusic = (AdventureSlots_FarEast_Ambience_Loop)")]
     [InlineData("TreasureRoom", "press Card{0}\nwait 0.5\nshow\n", 12, @"Bonus/WinningText = ""Winnings: {0}""", "BonusBG = [BonusBG]", "RoomBG = [RoomBG]")]
     public void BonusRoundPaysWhatItsMachineComputedOnTheMainMachine(string machine, string step, int steps, string winnings, string bonusLook, string normalLook)
