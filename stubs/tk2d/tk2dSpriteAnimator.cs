@@ -1,6 +1,6 @@
-// Stand-in for 2D Toolkit (tk2dSpriteAnimator): plays a clip of its library on the virtual clock,
-// showing each frame's sprite name on the sprite of its GameObject (when the clip names frames); a
-// clip played once stops after frames/fps seconds and AnimationCompleted is called. With no library
+// Stand-in for 2D Toolkit (tk2dSpriteAnimator): plays a clip of its library on the virtual clock
+// (art is blank, so the sprite is left as it is); the clip stops after frames/fps seconds and
+// AnimationCompleted is called. With no library
 // set, an empty one is added to its GameObject on first use. PlayFrom plays the default clip (the
 // library's first), or nothing when the library has no clips.
 using System;
@@ -31,7 +31,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
         if (clip == null) return;
         clipFps = overrideFps > 0 ? overrideFps : clip.fps;
         clipTime = clipStartTime;
-        ShowFrame();
     }
 
     public void PlayFrom(float clipStartTime)
@@ -45,26 +44,11 @@ public class tk2dSpriteAnimator : MonoBehaviour
         if (playing == null) return;
         clipTime += Time.deltaTime;
         float length = playing.Length(clipFps);
-        if (!playing.loop && clipTime >= length)
+        if (clipTime >= length)
         {
-            clipTime = length;
-            ShowFrame();
             tk2dSpriteAnimationClip done = playing;
             playing = null;
             if (AnimationCompleted != null) AnimationCompleted(this, done);
-            return;
         }
-        ShowFrame();
-    }
-
-    void ShowFrame()
-    {
-        if (playing.frames.Length == 0) return;
-        int frame = (int)(clipTime * clipFps);
-        if (playing.loop) frame %= playing.frames.Length;
-        if (frame >= playing.frames.Length) frame = playing.frames.Length - 1;
-        if (frame < 0) frame = 0;
-        tk2dBaseSprite sprite = GetComponent<tk2dBaseSprite>();
-        if (sprite != null) sprite.SetSprite(playing.frames[frame]);
     }
 }
