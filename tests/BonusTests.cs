@@ -31,6 +31,11 @@ public class BonusTests
         // a move is a number the wheel shows, 1 to 9
         Assert.All(Enumerable.Range(0, 100).SelectMany(i => machine.GetResults(10)), r => Assert.InRange(r.Steps, 1, 9));
         Assert.Contains(results.Count - 1, machine.Config.PossibleSteps.Select(s => s.Steps));
+        // moves of at most 2 on 12 slots never reach a used slot, yet the round still ends
+        machine.Config.SpinMax = 2;
+        results = machine.GetResults(10).ToList();
+        Assert.Equal(0, results.Last().Winning);
+        Assert.All(results, r => Assert.InRange(r.Steps, 1, 2));
     }
 
     [Fact]

@@ -14,7 +14,7 @@ public class DataTests
     public void LoadersFollowTheSheetRules()
     {
         var config = new SlotConfig(Workbooks.Test("Rules"));
-        // The SymbolBG row is the sheet's widest, so its scan runs past the last column.
+        // The SymbolBG row is the sheet's widest, so its scan stops at the last column.
         Assert.Equal(new[] { "bg1", "bg2", "bg3" }, config.SymbolBG);
         // A reel stop with weights but no name is dropped; one with a name but no lucky weight is kept.
         Assert.Equal(new[] { "A" }, config.Layout[0].Select(w => w.Symbol.Name));

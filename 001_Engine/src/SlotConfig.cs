@@ -452,12 +452,12 @@ namespace Engine
         public override void CheckForSpecialConfigEntry(IExcelDataReader excelReader)
         {
             // A Machine row named "SymbolBG" adds background names from column 1 onward, stopping
-            // at the first empty cell.
+            // at the first empty cell or the sheet's last column.
             if(excelReader.GetString(0) == "SymbolBG")
             {
                 var currentColumn = 1;
 
-                while (!string.IsNullOrEmpty(excelReader.GetString(currentColumn)))
+                while (currentColumn < excelReader.FieldCount && !string.IsNullOrEmpty(excelReader.GetString(currentColumn)))
                 {
                     symbolBG.Add(excelReader.GetString(currentColumn));
                     currentColumn++;

@@ -367,9 +367,8 @@ namespace Engine {
             }
             opts.AnticipationReels = reelList;
             opts.AnticipatingSymbols = anticipating;
-            // "Credits" wins come first, and wins of the same type run from highest Amount down.
-            // This comparer orders two different non-Credits types inconsistently, so their
-            // relative order is not defined.
+            // "Credits" wins come first, other types follow by name, and wins of the same type run
+            // from highest Amount down.
             opts.Winnings.Sort(delegate(Winning a, Winning b) {
                 if (a.Payout.RewardType == b.Payout.RewardType) {
                     // places highest payout first
@@ -378,8 +377,11 @@ namespace Engine {
                 else if (a.Payout.RewardType == "Credits") {
                     return -1;
                 }
-                else {
+                else if (b.Payout.RewardType == "Credits") {
                     return 1;
+                }
+                else {
+                    return string.CompareOrdinal(a.Payout.RewardType, b.Payout.RewardType);
                 }
             });
             return opts;

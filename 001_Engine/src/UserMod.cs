@@ -18,6 +18,8 @@ namespace Engine {
         public string Version { get; set; }
 
         public UserMod(Stream fileStream) {
+            Absolutes = new List<Resource>();
+            Deltas = new List<Resource>();
             using(IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(fileStream)) {
                 do {
                     switch(excelReader.Name) {
@@ -56,7 +58,7 @@ namespace Engine {
         }
 
         private void PopulateChanges(IExcelDataReader excelReader) {
-            // Absolutes and Deltas exist only once a "Changes" sheet has been read.
+            // A "Changes" sheet fills Absolutes and Deltas afresh; without one both stay empty.
             Absolutes = new List<Resource>();
             Deltas = new List<Resource>();
 

@@ -128,8 +128,8 @@ namespace Engine
         /// <summary>
         /// Looks at the next SpinMax slots clockwise from curPos and picks one at random that fits
         /// stepType. The picked slot is switched off and gets its step count. If nothing fits,
-        /// earlyDeath is set and a dead slot is searched instead. If even that finds nothing, the
-        /// recursion never ends.
+        /// earlyDeath is set and a dead slot is searched instead. If even that finds nothing, any
+        /// slot in range is taken as the death step.
         /// </summary>
         public WheelGamePosition FindPositionWithinRange(int curPos, List<WheelGamePosition> availablePositions, StepType stepType, out bool earlyDeath)
         {
@@ -202,7 +202,7 @@ namespace Engine
             {
                 earlyDeath = true;
                 bool deathEarly;
-                return FindPositionWithinRange(curPos, availablePositions, StepType.Death, out deathEarly);
+                return FindPositionWithinRange(curPos, availablePositions, stepType == StepType.Death ? StepType.Standard : StepType.Death, out deathEarly);
             }
         }
     }
