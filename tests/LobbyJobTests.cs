@@ -82,6 +82,13 @@ public class LobbyJobTests
             Assert.Contains("LoadFromMiniData", third.Log);
             Assert.Equal(Count(second, "Credits"), double.Parse(Shown(third, 0, "Lobby/CreditsText"), NumberStyles.Number, CultureInfo.InvariantCulture));
             Assert.Equal(Count(second, "Exp"), Count(third, "Exp"));
+
+            // the backup broken too: a new player
+            EditSaves(save, s => "broken");
+            File.WriteAllText(Path.Combine(save, "Backup.dat"), "broken");
+            HostRun fourth = HostRun.Run("wait 3\nshow\n", ("SLOTS_SAVE", save));
+            Assert.Contains("NEW USER", fourth.Log);
+            Assert.Equal("1,000.00", Shown(fourth, 0, "Lobby/CreditsText"));
         }
         finally
         {

@@ -137,6 +137,10 @@ public void PromoteDownload(string name)
 
         Debug.Log("LOADING: " + url);
 
+        // A bundle that started downloading meanwhile (promoted, or dequeued by the loop) is left
+        // to that download, since adding it twice to CurrentDownloads would throw.
+        if (CurrentDownloads.ContainsKey(bundle)) { download.Dispose(); yield break; }
+
         // Registered before yielding so GetProgress can read the WWW while it downloads.
         CurrentDownloads.Add(bundle, download);
 

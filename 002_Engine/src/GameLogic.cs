@@ -621,6 +621,7 @@ public class GameLogic : MonoBehaviour
         FadeAlpha = 0f;
 
         // Clearing Fade stops OnGUI from drawing the overlay at all, not just at zero alpha.
+        Destroy(Fade);
         Fade = null;
 
         // Completion fires only after the fade-out ends, so input on the new screen starts once it

@@ -325,11 +325,12 @@ public class LobbyLogic : MonoBehaviour
         if (string.IsNullOrEmpty(imageDownload.error))
         {
             Debug.Log("Image loaded");
-            float side = Mathf.Min(imageDownload.texture.width, imageDownload.texture.height);
+            Texture2D texture = imageDownload.texture;
+            float side = Mathf.Min(texture.width, texture.height);
             float halfSide = side / 2f;
             // The whole downloaded texture becomes a single sprite named "Image", anchored at its
             // centre.
-            tk2dSpriteCollectionData promoSpriteData = tk2dSpriteCollectionData.CreateFromTexture(imageDownload.texture, tk2dSpriteCollectionSize.Default(), new string[] { "Image" }, new Rect[] { new Rect(0, 0, imageDownload.texture.width, imageDownload.texture.height) }, new Vector2[] { new Vector2(imageDownload.texture.width / 2f, imageDownload.texture.height / 2f) });
+            tk2dSpriteCollectionData promoSpriteData = tk2dSpriteCollectionData.CreateFromTexture(texture, tk2dSpriteCollectionSize.Default(), new string[] { "Image" }, new Rect[] { new Rect(0, 0, texture.width, texture.height) }, new Vector2[] { new Vector2(texture.width / 2f, texture.height / 2f) });
             CrossPromoSprite.GetComponent<tk2dSprite>().SetSprite(promoSpriteData, "Image");
             CrossPromoSprite.gameObject.SetActive(true);
             // The view is registered only after the image has actually been shown.

@@ -97,16 +97,17 @@ public class MFSRow : MonoBehaviour {
 		
 		if(String.IsNullOrEmpty(imageDownload.error)) {
 			Debug.Log ("Image loaded");
-			float side = Mathf.Min (imageDownload.texture.width, imageDownload.texture.height);
+			Texture2D texture = imageDownload.texture;
+			float side = Mathf.Min (texture.width, texture.height);
 			float halfSide = side / 2.0f;
-			profileSpriteData = tk2dSpriteCollectionData.CreateFromTexture(imageDownload.texture, 
+			profileSpriteData = tk2dSpriteCollectionData.CreateFromTexture(texture, 
 				tk2dSpriteCollectionSize.Default(), 
 				new string[] { "Image" }, 
-				new Rect[] { new Rect (imageDownload.texture.width / 2.0f - halfSide, imageDownload.texture.height / 2.0f - halfSide, side, side) }, 
+				new Rect[] { new Rect (texture.width / 2.0f - halfSide, texture.height / 2.0f - halfSide, side, side) }, 
 				new Vector2[] { new Vector2(halfSide, halfSide) });
 			
 			ProfileImage.SetSprite(profileSpriteData, "Image");
-			downloadedTexture = imageDownload.texture;
+			downloadedTexture = texture;
 			ProfileImage.scale = new Vector3(sideLength/side, sideLength/side, sideLength/side);
 			ProfileImage.gameObject.SetActive(true);
 		} else {

@@ -100,10 +100,14 @@ public class SlotLoader : MonoBehaviour
 
         yield return StartCoroutine(assetBundleLoader.LoadBundle<GameObject>(bundle.GetURL(platformFolder, PlatformConstants.GAME_VERSION + "/"), bundle.Version, target.MachineName, "Assets/ExternalBundles/" + target.MachineName + ".prefab"));
 
-        // If the download fails, End is never started and the screen stays on the loader.
+        // If the download fails, the player goes back to the lobby, as with no bundle.
         if (assetBundleLoader.Obj != null)
         {
             StartCoroutine(End((GameObject)assetBundleLoader.Obj));
+        }
+        else
+        {
+            Application.LoadLevel("LobbyLoader");
         }
 
     }

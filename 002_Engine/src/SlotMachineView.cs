@@ -96,7 +96,7 @@ public class SlotMachineView : ScreenBehavior
 			reel.VisibleSymbols = Config.VisibleSymbolsPerReel;
 			reel.SymbolBG = Config.SymbolBG;
 			reel.Symbols = Config.Layout[i];
-			reel.ReelPosition = UnityEngine.Random.Range(0, reel.Symbols.Count-1);
+			reel.ReelPosition = UnityEngine.Random.Range(0, reel.Symbols.Count);
 			reel.SwapAnimationDoober = SwapAnimationDoober;
 		}
 

@@ -116,7 +116,7 @@ public class TangoManager : MonoBehaviour
             UserManager.Instance.User.TangoProfile.FirstName = my_data["Profile"][0]["FirstName"];
             UserManager.Instance.User.TangoProfile.LastName = my_data["Profile"][0]["LastName"];
             UserManager.Instance.User.TangoProfile.ProfileImage = my_data["Profile"][0]["ProfilePhotoUrl"];
-            UserManager.Instance.User.TangoProfile.Gender = my_data["Profile"][0]["Gender"];
+            UserManager.Instance.User.TangoProfile.Gender = (string)my_data["Profile"][0]["Gender"] ?? "";
             UserManager.Instance.User.TangoProfile.Birthday = my_data["Profile"][0]["Birthday"];
             int gender = -1;
             if(UserManager.Instance.User.TangoProfile.Gender.Contains("FEMALE")) {
@@ -466,7 +466,7 @@ public class TangoManager : MonoBehaviour
         foreach(TangoFriend friend in UserManager.Instance.User.TangoFriends.Values) {
             if(friend.HasInstalled) {
                 count++;
-            } else if(nonAppIncluded) {
+            } else if(nonAppIncluded && friend.IsFriend) {
                 count++;
             }
         }
@@ -478,6 +478,9 @@ public class TangoManager : MonoBehaviour
         int totalCount = 0;
         int nonAppCount = 0;
         foreach(TangoFriend friend in UserManager.Instance.User.TangoFriends.Values) {
+            if(!friend.IsFriend) {
+                continue;
+            }
             if(friend.HasInstalled) {
                 appCount++;
             } else {

@@ -88,11 +88,11 @@ public class UserManager
             DATA_FILES = new List<string>() { "User4.dat", "User5.dat", "User6.dat" };
 
             Debug.Log (Application.persistentDataPath);
-            User = LoadUser();
+            try { User = LoadUser(); }
+            catch (Exception) { LoadFailed = true; }
             
 			// LoadUser returns null when there is no save yet (a first start) or a file deserializes
-			// to null. When every source fails it throws, which skips NewUser and falls to the
-			// outer catch with User still null.
+			// to null. When every source fails it throws, and the player starts as a new user.
 			if (User == null)
 				NewUser();
 

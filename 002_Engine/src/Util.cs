@@ -86,18 +86,19 @@ class Util
 
     public static DateTime ToPST(DateTime utc)
     {
-        // A fixed seven-hour offset with no daylight-saving rule, so winter times come out one
-        // hour early.
-        const int offset = 7;
+        // Eight hours behind UTC, seven while daylight saving runs: from the second Sunday of
+        // March, 2:00 PST (10:00 UTC), to the first Sunday of November, 2:00 PDT (9:00 UTC).
+        DateTime dstStart = new DateTime(utc.Year, 3, 8, 10, 0, 0), dstEnd = new DateTime(utc.Year, 11, 1, 9, 0, 0);
+        dstStart = dstStart.AddDays((7 - (int)dstStart.DayOfWeek) % 7);
+        dstEnd = dstEnd.AddDays((7 - (int)dstEnd.DayOfWeek) % 7);
+        int offset = utc >= dstStart && utc < dstEnd ? 7 : 8;
 
         return utc.Subtract(TimeSpan.FromHours(offset));
     }
 
     public static DateTime PSTNow()
     {
-        const int offset = 7;
-
-        return DateTime.UtcNow.Subtract(TimeSpan.FromHours(offset));
+        return ToPST(DateTime.UtcNow);
     }
 
     public static DateTime Now()

@@ -139,12 +139,13 @@ public class PlugDouble : ABSTweenPlugin
 // ***********************************************************************
 
                                                 #region INTERNAL - STATIC
-    internal static Type[] validPropTypes = new Type[2] { typeof(double), typeof(int) };
+    internal static Type[] validPropTypes = new Type[1] { typeof(double) };
 
     /// <summary>
-    /// Only double is accepted as an end value, while int and double properties can be tweened.
+    /// A double or int end value is accepted, and only double properties can be tweened, as the
+    /// plugin writes doubles.
     /// </summary>
-    internal static Type[] validValueTypes = new Type[1] { typeof(double) };
+    internal static Type[] validValueTypes = new Type[2] { typeof(double), typeof(int) };
 
     #endregion
 }
