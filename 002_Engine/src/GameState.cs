@@ -125,8 +125,8 @@ public class PlayingGameState : GameState
     {
         Debug.Log("TRANSITION COMPLETE TO DOUBLE");
 
-        // OnGotoLobby stays subscribed until the transition finishes; OnDirectSlotJump is only
-        // removed by its own handler.
+        // OnGotoLobby stays subscribed until the transition finishes; OnDirectSlotJump until the
+        // state exits.
         Game.OnGotoLobby -= Game_OnGotoLobby;
         Game.TransitionComplete -= Double_TransitionComplete;
 
@@ -215,6 +215,7 @@ public class PlayingGameState : GameState
     
     public override void ExitState()
     {
+        Game.OnDirectSlotJump -= Game_OnDirectSlotJump;
         Game.UI.UIAdjustmentsAllowed = false;
         base.ExitState();
     }
