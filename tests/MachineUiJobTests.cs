@@ -61,6 +61,11 @@ public class MachineUiJobTests
         Assert.Contains("OpenURL: market://", run.Log);
         Assert.True(run.SavedUser.GetProperty("Dates").TryGetProperty("RateAppRated", out _));
 
+        // the paylines pressed while the epic win still counts up: their text stays on the board
+        run = HostRun.Run(Enter + "press SpinButton\nwait 4\npress CollectButton\nwait 1\npress PaylinesButton\nwait 0.5\nshow\n",
+            ("SLOTS_RESOURCES", Res(("SlotMachineConfigs/Jungle", "EpicWinJungle"))));
+        Assert.Equal("Paylines", HostRun.Shown(run.Screens[0], "UI/Camera/BoardWinDisplay"));
+
         // five tens on every line: five of a kind, whatever the amount
         run = HostRun.Run(Enter + "press SpinButton\nwait 4\npress CollectButton\nwait 1\nshow\n", ("SLOTS_RESOURCES", Res(("SlotMachineConfigs/Jungle", "FiveKindJungle"))));
         Assert.Equal("bigwin_five", HostRun.Shown(run.Screens[0], "UI/Camera/BigWin/Five"));

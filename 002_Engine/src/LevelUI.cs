@@ -197,7 +197,7 @@ public class LevelUI : MonoBehaviour {
 			FinalizeExp();
 			existingExpGrow = HOTween.To(this, 0.7f, new TweenParms()
 				.Prop("BarAlpha", 0f)
-				.Delay(delay+0.2f)
+				.Delay(delay+0.4f)
 				.OnComplete(() => {
 					LargeDiamond.gameObject.SetActive(false);
 					LargeDiamondGlow.gameObject.SetActive(false);

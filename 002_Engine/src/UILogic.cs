@@ -75,6 +75,7 @@ public class UILogic : MonoBehaviour
     public List<Achievement> QuestCompletionDialogQueue;
 
     Tweener CreditTween;
+    Tweener BoardWinCountTween;
     
     Sequence WinTween;
     Sequence BoardWinTween;
@@ -580,6 +581,9 @@ public class UILogic : MonoBehaviour
         if (BoardWinTween != null) {
             BoardWinTween.Complete ();
         }
+        if (BoardWinCountTween != null) {
+            BoardWinCountTween.Kill ();
+        }
 
         float tweenTime = 0.5f;
 
@@ -595,7 +599,7 @@ public class UILogic : MonoBehaviour
             // When scrolling, the number counts up from 0 during the hold, starting after the same
             // delay as the pop-in.
             BoardWin = 0;
-            HOTween.To (this, displayTime, new TweenParms ().Prop ("BoardWin", new PlugDouble (value)).Delay (tweenTime));
+            BoardWinCountTween = HOTween.To (this, displayTime, new TweenParms ().Prop ("BoardWin", new PlugDouble (value)).Delay (tweenTime));
         } else {
             BoardWin = value;
         }
@@ -642,6 +646,9 @@ public class UILogic : MonoBehaviour
 
         if (BoardWinTween != null) {
             BoardWinTween.Complete ();
+        }
+        if (BoardWinCountTween != null) {
+            BoardWinCountTween.Kill ();
         }
 
         BoardWinDisplay.text = text;
