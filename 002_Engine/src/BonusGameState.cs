@@ -9,6 +9,7 @@ using Engine;
 public class BonusGameState : GameState
 {
     private double TotalWinnings;
+    private IBonusView BonusView;
     
     public override void EnterState()
     {
@@ -16,10 +17,11 @@ public class BonusGameState : GameState
         
         // Subscribed before the bonus machine is started, so a round that finishes at once still
         // reaches View_OnComplete.
-        CurrentBonus.View.OnComplete += new Action(View_OnComplete);
+        BonusView = CurrentBonus.View;
+        BonusView.OnComplete += new Action(View_OnComplete);
         
         // A bonus machine of any other type starts no sub-state, so OnComplete never fires and
-        // this state only ends on a transition from elsewhere.
+        // this state only ends on a transition from elsewhere; ExitState then unsubscribes.
         if (CurrentBonus.Machine is PickRandomBonusMachine)
         {
             CurrentBonus.TransitionTo(new PickRandomGameState());
@@ -81,6 +83,7 @@ public class BonusGameState : GameState
     
     public override void ExitState()
     {
+        BonusView.OnComplete -= View_OnComplete;
         Game.UI.ActivateUI();
         base.ExitState();
     }

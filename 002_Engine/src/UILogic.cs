@@ -367,13 +367,19 @@ public class UILogic : MonoBehaviour
     }
 
     /// <summary>
-    /// Kills the board sequence so its callbacks do not run against this object's displays after it
-    /// is destroyed.
+    /// Kills the board sequence and the count tweens so they do not write to this object's displays
+    /// after it is destroyed.
     /// </summary>
     void OnDestroy ()
     {
         if (BoardWinTween != null) {
             BoardWinTween.Kill ();
+        }
+        if (BoardWinCountTween != null) {
+            BoardWinCountTween.Kill ();
+        }
+        if (CreditTween != null) {
+            CreditTween.Kill ();
         }
     }
 
