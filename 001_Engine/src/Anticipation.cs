@@ -52,10 +52,9 @@ namespace Engine
                     found++;
                     int remaining = Count - found;
                     int remainingAfter = 0;
-                    foreach (int num in scatters)
+                    foreach (int scatterReel in scatters)
                     {
-                        int j = num;
-                        if (j > reel)
+                        if (scatterReel > reel)
                             remainingAfter++;
                     }
                     // A hit is highlighted only while the rest can still be found on later reels.
@@ -73,10 +72,9 @@ namespace Engine
                 {
                     int remaining = Count - found;
                     int remainingAfter = 0;
-                    foreach (int num in scatters)
+                    foreach (int scatterReel in scatters)
                     {
-                        int j = num;
-                        if (j > reel)
+                        if (scatterReel > reel)
                             remainingAfter++;
                     }
                     if (remaining <= remainingAfter)

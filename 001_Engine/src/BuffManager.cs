@@ -163,22 +163,22 @@ namespace Engine
 
                 // Cumulative-weight draw. With weights 1, 3 and a roll of 2.5, the first check
                 // fails, the roll drops to 1.5, and the second symbol wins.
-                double WeightChecker = Rand.NextDouble() * totalWeight;
-                int i2 = 0;
-                for (int I = 0; I < possibleWeightSymbols.Count; I++)
+                double randomPick = Rand.NextDouble() * totalWeight;
+                int pickedIndex = 0;
+                for (int i = 0; i < possibleWeightSymbols.Count; i++)
                 {
-                    if (WeightChecker < possibleWeightSymbols[I].SyncHiddenWeight)
+                    if (randomPick < possibleWeightSymbols[i].SyncHiddenWeight)
                     {
-                        // i2 stays 0 if floating-point rounding lets the loop finish without a
-                        // hit, so the first symbol is the fallback.
-                        i2 = I;
+                        // pickedIndex stays 0 if floating-point rounding lets the loop finish
+                        // without a hit, so the first symbol is the fallback.
+                        pickedIndex = i;
                         break;
                     }
-                    WeightChecker -= possibleWeightSymbols[I].SyncHiddenWeight;
+                    randomPick -= possibleWeightSymbols[i].SyncHiddenWeight;
                 }
 
                 // If no symbol has a positive weight the list is empty, and indexing it throws.
-                Symbol replaceWithSymbol = possibleWeightSymbols[i2];
+                Symbol replaceWithSymbol = possibleWeightSymbols[pickedIndex];
 
                 foreach (Coordinates coord in coordinates)
                 {
@@ -193,7 +193,7 @@ namespace Engine
                     };
 
                     buffsAdded.Add(syncBuff);
-                    ActiveBuffs.Add((Buff)syncBuff);
+                    ActiveBuffs.Add(syncBuff);
 
                     if (OnBuffAdded != null)
                         OnBuffAdded(syncBuff);
@@ -232,7 +232,7 @@ namespace Engine
                         };
 
                         buffsAdded.Add(stickyBuff);
-                        ActiveBuffs.Add((Buff)stickyBuff);
+                        ActiveBuffs.Add(stickyBuff);
 
                         if (OnBuffAdded != null)
                             OnBuffAdded(stickyBuff);
@@ -267,7 +267,7 @@ namespace Engine
                     };
 
                     buffsAdded.Add(stickyBuff);
-                    ActiveBuffs.Add((Buff)stickyBuff);
+                    ActiveBuffs.Add(stickyBuff);
 
                     if (OnBuffAdded != null)
                         OnBuffAdded(stickyBuff);

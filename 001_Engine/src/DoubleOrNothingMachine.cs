@@ -191,8 +191,7 @@ namespace Engine
             Dictionary<DoubleOrNothingCard, int> matches = new Dictionary<DoubleOrNothingCard, int>();
             foreach (DoubleOrNothingCard option in options)
             {
-                DoubleOrNothingCard doc = option;
-                matches.Add(doc, 0);
+                matches.Add(option, 0);
             }
             foreach (DoubleOrNothingCard card in history)
             {
@@ -211,10 +210,9 @@ namespace Engine
             List<DoubleOrNothingCard> available = new List<DoubleOrNothingCard>();
             foreach (DoubleOrNothingCard option in options)
             {
-                DoubleOrNothingCard doc = option;
-                if (matches[doc] == smallestMatch)
+                if (matches[option] == smallestMatch)
                 {
-                    available.Add(doc);
+                    available.Add(option);
                 }
             }
 
@@ -268,26 +266,25 @@ namespace Engine
                 else spades++;
             }
 
-            // Despite the name this holds the smallest suit count, so "logical" means picking a
-            // least-seen suit.
-            int maxEntry = hearts;
-            if (diamonds < maxEntry) maxEntry = diamonds;
-            if (clubs < maxEntry) maxEntry = clubs;
-            if (spades < maxEntry) maxEntry = spades;
+            // "Logical" means picking a least-seen suit.
+            int minEntry = hearts;
+            if (diamonds < minEntry) minEntry = diamonds;
+            if (clubs < minEntry) minEntry = clubs;
+            if (spades < minEntry) minEntry = spades;
 
-            if (selection == DoubleOrNothingCard.Club && clubs == maxEntry)
+            if (selection == DoubleOrNothingCard.Club && clubs == minEntry)
             {
                 return true;
             }
-            else if (selection == DoubleOrNothingCard.Diamond && diamonds == maxEntry)
+            else if (selection == DoubleOrNothingCard.Diamond && diamonds == minEntry)
             {
                 return true;
             }
-            else if (selection == DoubleOrNothingCard.Heart && hearts == maxEntry)
+            else if (selection == DoubleOrNothingCard.Heart && hearts == minEntry)
             {
                 return true;
             }
-            else if (selection == DoubleOrNothingCard.Spade && spades == maxEntry)
+            else if (selection == DoubleOrNothingCard.Spade && spades == minEntry)
             {
                 return true;
             }

@@ -29,9 +29,9 @@ namespace Engine
         public int GetTotalPicks()
         {
             float weightTotal = 0;
-            foreach (HiLoResult steps in config.PossibleResults)
+            foreach (HiLoResult result in config.PossibleResults)
             {
-                weightTotal += steps.Weight;
+                weightTotal += result.Weight;
             }
 
             float randomPick = ((float)Rand.NextDouble()) * weightTotal;
@@ -77,7 +77,6 @@ namespace Engine
         {
             List<int> lowValues = new List<int>();
             List<int> highValues = new List<int>();
-            List<int> allValues = new List<int>();
             for (int i = 2; i < 15; ++i)
             {
                 if (i < currentValue)

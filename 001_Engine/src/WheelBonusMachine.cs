@@ -209,8 +209,7 @@ namespace Engine
 
     public class WheelResult
     {
-        public int
-            Steps { get; set; }
+        public int Steps { get; set; }
 
         public double Winning { get; set; }
     }

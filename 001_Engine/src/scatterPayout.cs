@@ -7,9 +7,7 @@ namespace Engine {
 		public bool ScatterMatches(MachineSymbols symbols) {
 			int Matches = 0;
 			foreach (ReelSymbols group in symbols) {
-				ReelSymbols thisGroup = group;
-
-				Symbol foundSymbol = thisGroup.Find(s => s.Name == Symbol.Name);
+				Symbol foundSymbol = group.Find(s => s.Name == Symbol.Name);
 				if (foundSymbol != null) {
 					Matches++;
 				}
