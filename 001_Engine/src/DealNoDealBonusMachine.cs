@@ -57,15 +57,15 @@ namespace Engine
         public double GetNextOffer(double betAmount)
         {
             List<DealNoDealResult> possibles = new List<DealNoDealResult>();
-            foreach (DealNoDealResult steps in config.PossibleResults)
+            foreach (DealNoDealResult result in config.PossibleResults)
             {
-                possibles.Add(steps);
+                possibles.Add(result);
             }
 
             float weightTotal = 0;
-            foreach (DealNoDealResult steps in possibles)
+            foreach (DealNoDealResult result in possibles)
             {
-                weightTotal += steps.Weight;
+                weightTotal += result.Weight;
             }
 
             float randomPick = ((float)Rand.NextDouble()) * weightTotal;

@@ -43,9 +43,9 @@ namespace Engine
             }
 
             float weightTotal = 0;
-            foreach (FindPairResult steps in copy)
+            foreach (FindPairResult result in copy)
             {
-                weightTotal += steps.Weight;
+                weightTotal += result.Weight;
             }
 
             float randomPick = ((float)Rand.NextDouble()) * weightTotal;

@@ -42,9 +42,9 @@ namespace Engine
             while (endBonusCount < 2)
             {
                 float weightTotal = 0;
-                foreach (PickRandomResult steps in copy)
+                foreach (PickRandomResult result in copy)
                 {
-                    weightTotal += steps.Weight;
+                    weightTotal += result.Weight;
                 }
 
                 float randomPick = ((float)Rand.NextDouble()) * weightTotal;

@@ -67,9 +67,8 @@ namespace Engine {
             foreach (Buff buff in buffsToRemove) {
                 user.BuffManager.ActiveBuffs.Remove(buff);
             }
-            int i = 0;
-            List<int> FinalPositions = new System.Collections.Generic.List<int>();
-            List<int> PositionShifts = new System.Collections.Generic.List<int>();
+            List<int> FinalPositions = new List<int>();
+            List<int> PositionShifts = new List<int>();
             // Weighted draw per reel. Example: weights 3,5,2 give total 10; pos 0-2 picks index 0,
             // 3-7 index 1, 8-9 index 2.
             foreach (WeightedReelLayout reel in config.Layout) {
@@ -127,7 +126,6 @@ namespace Engine {
                     else throw new Exception("Symbol not found!");
                 }
                 VisibleSymbols.Add(symbols);
-                i = i + 1;
             }
 
             List<Buff> stickyBuffsToAdd = new List<Buff>();
@@ -215,8 +213,7 @@ namespace Engine {
             for (int i = 0; i < config.Layout.Count; i++) {
                 WeightedReelLayout reel = config.Layout[i];
                 int total = 0;
-                foreach (var symbol in reel) {
-                    WeightedSymbol weightedSymbol = symbol as WeightedSymbol;
+                foreach (WeightedSymbol weightedSymbol in reel) {
                     total = total + weightedSymbol.GetWeight(luckFactor);
                 }
                 int reelPos = pos % reel.GetTotalStops(luckFactor);
@@ -228,8 +225,7 @@ namespace Engine {
                     // Wraps with the weight total, which should equal GetTotalStops for the digit
                     // decoding to match.
                     int shiftAmount = (reelPos + j) % total;
-                    foreach (var sym in reel) {
-                        WeightedSymbol weightedSymbol = sym as WeightedSymbol;
+                    foreach (WeightedSymbol weightedSymbol in reel) {
                         shiftAmount = shiftAmount - weightedSymbol.GetWeight(luckFactor);
                         if (shiftAmount < 0) {
                             symbol = weightedSymbol.Symbol;
@@ -244,9 +240,9 @@ namespace Engine {
             return CalculateResultsForLayout(VisibleSymbols, user);
         }
         private SpinResult CalculateResultsForLayout(MachineSymbols visibleSymbols, User user) {
-            var opts = new SpinResult();
+            var result = new SpinResult();
             List<int> reelsWithAnticipation = new List<int>();
-            var anticipating = new System.Collections.Generic.List<UnityEngine.Vector2>();
+            var anticipating = new List<Vector2>();
             var activeBuffs = user.BuffManager.GetValidActiveBuffs(config.Name, config.BetResource);
             // Sticky and hidden symbols overwrite the drawn grid in place, so the caller's grid
             // already holds them when the lines are read.
@@ -303,13 +299,13 @@ namespace Engine {
                             }
                         }
                     }
-                    opts.Winnings.Add(new WinningLine { Payline = line.Payline, Symbols = line, Payout = highestPayout, Multiplier = multiplier });
+                    result.Winnings.Add(new WinningLine { Payline = line.Payline, Symbols = line, Payout = highestPayout, Multiplier = multiplier });
                 }
                 foreach (Anticipation anticipation in Config.Anticipation) {
                     if (anticipation is LineAnticipation) {
                         int index;
-                        List<Vector2> anticpatingPoses;
-                        if ((anticipation as LineAnticipation).IsAnticipated(line, out index, out anticpatingPoses)) {
+                        List<Vector2> anticipatingPoses;
+                        if ((anticipation as LineAnticipation).IsAnticipated(line, out index, out anticipatingPoses)) {
                             reelsWithAnticipation.Add(index);
                         }
                     }
@@ -326,7 +322,7 @@ namespace Engine {
                                 if (visibleSymbols[x][y].Name == scatterPayout.Symbol.Name) matches.Add(new Vector2(x, y));
                             }
                         }
-                        opts.Winnings.Add(new WinningScatter { Payout = curPayout, Matches = matches });
+                        result.Winnings.Add(new WinningScatter { Payout = curPayout, Matches = matches });
                     }
                 }
                 else if (curPayout is IndependantScatterPayout) {
@@ -336,11 +332,11 @@ namespace Engine {
                         int y = 0;
                         foreach (Symbol sym in reel) {
                             if (scatterPayout.ScatterMatch(sym)) {
-                                opts.Winnings.Add(new WinningIndependantScatter { Payout = curPayout, Pos = new Vector2(x, y), DoubleExpAdded = false });
+                                result.Winnings.Add(new WinningIndependantScatter { Payout = curPayout, Pos = new Vector2(x, y), DoubleExpAdded = false });
                                 // With a DoubleExpBuff active, an Exp scatter is recorded twice,
                                 // with the second copy flagged, which doubles its reward.
                                 if (curPayout.RewardType == "Exp" && user.BuffManager.ActiveBuffs.Find(b => b is DoubleExpBuff) != null) {
-                                    opts.Winnings.Add(new WinningIndependantScatter { Payout = curPayout, Pos = new Vector2(x, y), DoubleExpAdded = true });
+                                    result.Winnings.Add(new WinningIndependantScatter { Payout = curPayout, Pos = new Vector2(x, y), DoubleExpAdded = true });
                                 }
                             }
                             y++;
@@ -352,12 +348,12 @@ namespace Engine {
             foreach (Anticipation anticipation in Config.Anticipation) {
                 if (anticipation is ScatterAnticipation) {
                     List<int> anticipatingReels;
-                    List<UnityEngine.Vector2> anticpatingPoses;
-                    if ((anticipation as ScatterAnticipation).IsAnticipated(visibleSymbols, config, out anticipatingReels, out anticpatingPoses)) {
+                    List<Vector2> anticipatingPoses;
+                    if ((anticipation as ScatterAnticipation).IsAnticipated(visibleSymbols, config, out anticipatingReels, out anticipatingPoses)) {
                         reelsWithAnticipation.AddRange(anticipatingReels);
                     }
                     // Positions are added even when IsAnticipated returns false.
-                    anticipating.AddRange(anticpatingPoses);
+                    anticipating.AddRange(anticipatingPoses);
                 }
             }
             // Removes duplicate reel indices while keeping first-seen order.
@@ -365,11 +361,11 @@ namespace Engine {
             foreach (int reel in reelsWithAnticipation) {
                 if (!reelList.Contains(reel)) reelList.Add(reel);
             }
-            opts.AnticipationReels = reelList;
-            opts.AnticipatingSymbols = anticipating;
+            result.AnticipationReels = reelList;
+            result.AnticipatingSymbols = anticipating;
             // "Credits" wins come first, other types follow by name, and wins of the same type run
             // from highest Amount down.
-            opts.Winnings.Sort(delegate(Winning a, Winning b) {
+            result.Winnings.Sort(delegate(Winning a, Winning b) {
                 if (a.Payout.RewardType == b.Payout.RewardType) {
                     // places highest payout first
                     return -(a.Payout.Amount.CompareTo(b.Payout.Amount)); 
@@ -384,7 +380,7 @@ namespace Engine {
                     return string.CompareOrdinal(a.Payout.RewardType, b.Payout.RewardType);
                 }
             });
-            return opts;
+            return result;
         }
     }
 

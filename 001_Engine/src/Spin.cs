@@ -22,16 +22,16 @@ namespace Engine {
         /// BetAmount.
         /// </summary>
         public List<Resource> AllWinnings() {
-            List<Resource> opts = new List<Resource>();
+            List<Resource> winnings = new List<Resource>();
             foreach(Winning win in Result.Winnings) {
                 if (win is BonusWinning) {
-                    opts.Add(win.Payout.GetScaledPayout(1, this.User, win.Multiplier));
+                    winnings.Add(win.Payout.GetScaledPayout(1, this.User, win.Multiplier));
                 }
                 else {
-                    opts.Add(win.Payout.GetScaledPayout(BetAmount, this.User, win.Multiplier));
+                    winnings.Add(win.Payout.GetScaledPayout(BetAmount, this.User, win.Multiplier));
                 }
             }
-            return opts;
+            return winnings;
         }
     }
 

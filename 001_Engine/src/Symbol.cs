@@ -34,10 +34,10 @@ namespace Engine {
         public string HitSound { 
             get {
                 if (!String.IsNullOrEmpty(hitSound) && hitSound.Contains("multi:")) {
-                    var spaceholder = hitSound.Split(':');
-                    if (spaceholder.Length > hitCount + 1) {
+                    var sounds = hitSound.Split(':');
+                    if (sounds.Length > hitCount + 1) {
                         hitCount++;
-                        return spaceholder[hitCount];
+                        return sounds[hitCount];
                     }
                     else return null;
                 }
