@@ -164,9 +164,9 @@ public class GameLogic : MonoBehaviour
         UI.PurchaseDialog.Purchase(id);
     }
 
-    private void Instance_OnCreditsRedeemed(float obj)
+    private void Instance_OnCreditsRedeemed(float credits)
     {
-        UI.RedeemedCreditsDialog.Open(obj);
+        UI.RedeemedCreditsDialog.Open(credits);
         UI.Modal = ModalMode.Dialog;
     }
 
@@ -907,8 +907,8 @@ public class GameLogic : MonoBehaviour
         this.CurrentScreen.Shake(0f);
     }
 
-    private void UI_OnMusicPlayed(float obj) {
-        DuckBGAudio(obj);
+    private void UI_OnMusicPlayed(float musicLength) {
+        DuckBGAudio(musicLength);
     }
 
     public void CheckIncentives() {

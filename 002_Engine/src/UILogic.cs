@@ -227,12 +227,12 @@ public class UILogic : MonoBehaviour
     /// The same achievement is queued only once. If a completion dialog is already open, it waits
     /// until that dialog closes.
     /// </summary>
-    void Instance_QuestComplete (Achievement obj)
+    void Instance_QuestComplete (Achievement quest)
     {
         Debug.Log ("QUEsT COMPLETE");
 
-        if (!QuestCompletionDialogQueue.Contains(obj)) {
-            QuestCompletionDialogQueue.Add (obj);
+        if (!QuestCompletionDialogQueue.Contains(quest)) {
+            QuestCompletionDialogQueue.Add (quest);
         }
 
         PumpQuestCompletionDialogQueue ();
@@ -286,11 +286,11 @@ public class UILogic : MonoBehaviour
     /// The callback runs when the gift is redeemed. It refreshes the credits and reports the
     /// redemption.
     /// </summary>
-    void Instance_OnGiftLink (TangoFriend arg1, string arg2)
+    void Instance_OnGiftLink (TangoFriend friend, string giftType)
     {
         Modal = ModalMode.Dialog;
 
-        GiftDialog.OpenWithGift (arg1, arg2, delegate() {
+        GiftDialog.OpenWithGift (friend, giftType, delegate() {
             SlotsAudioManager.Instance.Play(Resources.Load("Audio/CreditsRollUp") as AudioClip);
             UpdateCredits(UserManager.Instance.User.Credits);
             
@@ -300,11 +300,11 @@ public class UILogic : MonoBehaviour
         });
     }
 
-    void Instance_OnGiftLinkFailed (TangoGiftStatus obj)
+    void Instance_OnGiftLinkFailed (TangoGiftStatus status)
     {
         Modal = ModalMode.Dialog;
 
-        GiftDialog.OpenWithError (obj);
+        GiftDialog.OpenWithError (status);
     }
 
     void GiftDialog_OnClose ()
@@ -383,10 +383,10 @@ public class UILogic : MonoBehaviour
         }
     }
 
-    void BigWin_OnMusicPlayed (float obj)
+    void BigWin_OnMusicPlayed (float musicLength)
     {
         if (OnMusicPlayed != null) {
-            OnMusicPlayed (obj);
+            OnMusicPlayed (musicLength);
         }
     }
 
@@ -860,7 +860,7 @@ public class UILogic : MonoBehaviour
         SetSpinButtonArt ("slotmachine_button_freespin");
 
         SpinButtonText.gameObject.SetActive (true);
-        SpinButtonText.text = (count).ToString ();
+        SpinButtonText.text = count.ToString ();
         SpinButtonText.Commit ();
 
         CancelReenableSleep ();
@@ -993,7 +993,7 @@ public class UILogic : MonoBehaviour
     
     public IEnumerator TriggerBetReminder ()
     {
-        BetReminderAmount.text = Util.CreditFormat((SymbolViewPool.Instance.ExpValue));
+        BetReminderAmount.text = Util.CreditFormat(SymbolViewPool.Instance.ExpValue);
         BetReminderAmount.Commit ();
 
         BetReminderDialog.SetActive (true);
