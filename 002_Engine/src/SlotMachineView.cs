@@ -223,8 +223,8 @@ public class SlotMachineView : ScreenBehavior
 						// The "true" argument makes the ReelPosition change relative, so
 						// -dragDelta undoes exactly what RollReel added during the drag.
 						DragTweens.Add(HOTween.To(this.Reels[i], 1.0f, 
-							(new TweenParms())
-							.Prop("ReelPosition", (float)(-dragDelta), true)
+							new TweenParms()
+							.Prop("ReelPosition", -dragDelta, true)
 							.Ease(EaseType.EaseOutBack)
 							.OnComplete(delegate { DragModeEnabled = true; })));
 					}
@@ -704,9 +704,9 @@ public class SlotMachineView : ScreenBehavior
 		else if (anim is ExpGrantAnimation)
 		{
 			ExpGrantAnimation expAnim = anim as ExpGrantAnimation;
-			int numerDoobers = GameConfig.Instance.NumberOfXpDoobers(UserManager.Instance.User.Level.LevelNum, expAnim.Count);
+			int dooberCount = GameConfig.Instance.NumberOfXpDoobers(UserManager.Instance.User.Level.LevelNum, expAnim.Count);
 			DooberSpawners[Convert.ToInt32(expAnim.Item.Pos.x)][Convert.ToInt32(expAnim.Item.Pos.y)].
-				Emit(numerDoobers, 
+				Emit(dooberCount, 
 				     0.1f, 
 				     Rect.MinMaxRect(-40, 40, 40, -40));
 			Reels[Convert.ToInt32(expAnim.Item.Pos.x)].GetSymbolAtRelative(
@@ -742,12 +742,12 @@ public class SlotMachineView : ScreenBehavior
 		}
 		else if (anim is SwapSymbolAnimation)
 		{
-			SwapSymbolAnimation swp = anim as SwapSymbolAnimation;
-			for (int i = 0; i < swp.Targets.Count; ++i)
+			SwapSymbolAnimation swap = anim as SwapSymbolAnimation;
+			for (int i = 0; i < swap.Targets.Count; ++i)
 			{
-				PlaySwapAnimation(swp.Targets[i].x, swp.Targets[i].y, swp.Targets[i].Symbol, "Lotus", i * 0.2f);
+				PlaySwapAnimation(swap.Targets[i].x, swap.Targets[i].y, swap.Targets[i].Symbol, "Lotus", i * 0.2f);
 			}
-			if (swp.Targets.Count > 0)
+			if (swap.Targets.Count > 0)
 			{
 				PlaySound("FarEast/chimes_short1", 1f, 0f);
 			}
@@ -818,7 +818,7 @@ public class SlotMachineView : ScreenBehavior
 	public void ShowAllPaylines()
 	{
 		GameLogic.UI.ShowBoardText("Paylines", 
-		                           (float)Config.Paylines.Count*0.1f);
+		                           Config.Paylines.Count*0.1f);
 		StartCoroutine("PaylineSpray");
 	}
 
@@ -1200,10 +1200,10 @@ public class SlotMachineView : ScreenBehavior
 			{
 				// Melting stickies turn into the configured symbols named Wild0, Wild1 and Wild2.
 				// If a name is missing, Find returns null in that slot.
-				List<Symbol> smbls = (GameLogic.CurrentScreen as SlotMachineView).Config.Symbols;
-				List<Symbol> targetSymbols = new List<Symbol>() { smbls.Find(s => s.Name == "Wild0"),
-					smbls.Find(s => s.Name == "Wild1"),
-					smbls.Find(s => s.Name == "Wild2") };
+				List<Symbol> symbols = (GameLogic.CurrentScreen as SlotMachineView).Config.Symbols;
+				List<Symbol> targetSymbols = new List<Symbol>() { symbols.Find(s => s.Name == "Wild0"),
+					symbols.Find(s => s.Name == "Wild1"),
+					symbols.Find(s => s.Name == "Wild2") };
 				reels[i].MeltingStickySymbols(reelStickies, (i * 0.05f), 
 				                              targetSymbols, 
 				                              endOfSpin);
