@@ -857,10 +857,10 @@ public class UserManager
 
                                 Debug.Log("GIFT LINK FOUND: " + friendId + " " + timeStamp + " " + gestureId);
 
-                                TangoFriend t;
+                                TangoFriend friend;
                                 TangoGiftStatus status;
 
-                                if (TangoManager.Instance.VerifyGift(friendId, timeStamp, gestureId, out t, out status))
+                                if (TangoManager.Instance.VerifyGift(friendId, timeStamp, gestureId, out friend, out status))
                                 {
                                     // Tango gifts are capped at 10 received in total. The counter
                                     // is incremented only when a gift is granted.
@@ -879,10 +879,10 @@ public class UserManager
 
                                         // The link timestamp is read as a Windows file time in
                                         // UTC.
-                                        t.GiftReceived(gestureId, DateTime.FromFileTimeUtc(Convert.ToInt64(timeStamp)), DateTime.UtcNow);
+                                        friend.GiftReceived(gestureId, DateTime.FromFileTimeUtc(Convert.ToInt64(timeStamp)), DateTime.UtcNow);
 
                                         if (OnGiftLink != null)
-                                            OnGiftLink(t, gestureId);
+                                            OnGiftLink(friend, gestureId);
                                     }
                                 }
                                 else
@@ -995,7 +995,7 @@ public class UserManager
                         {
                             Dictionary<string, object> friend = val as Dictionary<string, object>;
 
-                            string iD = null, name = null, fName = null, lName = null, gender = null;
+                            string id = null, name = null, fName = null, lName = null, gender = null;
                             bool installed = false;
 
                             object trash;
@@ -1004,7 +1004,7 @@ public class UserManager
                             // false when absent.
                             if (friend.TryGetValue("id", out trash))
                             {
-                                iD = (string)trash;
+                                id = (string)trash;
 
                                 if (friend.TryGetValue("name", out trash))
                                     name = (string)trash;
@@ -1021,7 +1021,7 @@ public class UserManager
                                 if(friend.TryGetValue("installed", out trash))
                                     installed = (bool)trash;
 
-                                UpdateFriend(iD, installed, name, fName, lName, gender);
+                                UpdateFriend(id, installed, name, fName, lName, gender);
                             }
                         }
                         
