@@ -18,7 +18,7 @@ public class BonusGameState : GameState
         // Subscribed before the bonus machine is started, so a round that finishes at once still
         // reaches View_OnComplete.
         BonusView = CurrentBonus.View;
-        BonusView.OnComplete += new Action(View_OnComplete);
+        BonusView.OnComplete += View_OnComplete;
         
         // A bonus machine of any other type starts no sub-state, so OnComplete never fires and
         // this state only ends on a transition from elsewhere; ExitState then unsubscribes.
@@ -55,24 +55,24 @@ public class BonusGameState : GameState
         // slot begins.
         TotalWinnings = CurrentBonus.TotalWinnings;
         
-        Game.TransitionComplete += new EventHandler(Game_TransitionComplete);
+        Game.TransitionComplete += Game_TransitionComplete;
         Game.Transition(TransitionTarget.MainSlot, TransitionType.FadeBlack);
         // Subscribed after Transition is started, so a transition that raised its midway event at
         // once would miss this handler.
-        Game.TransitionMidway += new EventHandler(Game_TransitionMidway);
+        Game.TransitionMidway += Game_TransitionMidway;
         AdManager.Instance.TriggerAdHook("during_bonus_end_transition");
         AdManager.Instance.WaitingForPostBonusAd = true;
     }
 
     void Game_TransitionMidway(object sender, EventArgs e)
     {
-        Game.TransitionMidway -= new EventHandler(Game_TransitionMidway);
+        Game.TransitionMidway -= Game_TransitionMidway;
         Game.UI.ActivateUI();
     }
 
     void Game_TransitionComplete(object sender, EventArgs e)
     {
-        Game.TransitionComplete -= new EventHandler(Game_TransitionComplete);
+        Game.TransitionComplete -= Game_TransitionComplete;
         // The bonus total becomes one more winning of the spin that triggered the bonus, so it is
         // counted with that spin's payouts.
         CurrentSlot.LastSpin.Result.Winnings.Add(new BonusWinning(TotalWinnings));

@@ -20,7 +20,7 @@ public class DoubleGameState : GameState
     {
         base.EnterState();
         
-        CurrentBonus.View.OnComplete += new Action(View_OnComplete);
+        CurrentBonus.View.OnComplete += View_OnComplete;
         // The round starts with the stake and the pot both equal to the winnings being doubled.
         CurrentBonus.TransitionTo(new DoubleOrNothingChoiceState(startingWinnings, startingWinnings, 0));
         
@@ -33,20 +33,20 @@ public class DoubleGameState : GameState
         
         TotalWinnings = CurrentBonus.TotalWinnings;
         
-        Game.TransitionComplete += new EventHandler(Game_TransitionComplete);
+        Game.TransitionComplete += Game_TransitionComplete;
         Game.Transition(TransitionTarget.MainSlot, TransitionType.FadeBlack);
-        Game.TransitionMidway += new EventHandler(Game_TransitionMidway);
+        Game.TransitionMidway += Game_TransitionMidway;
     }
 
     void Game_TransitionMidway(object sender, EventArgs e)
     {
-        Game.TransitionMidway -= new EventHandler(Game_TransitionMidway);
+        Game.TransitionMidway -= Game_TransitionMidway;
         Game.UI.ActivateUI();
     }
 
     void Game_TransitionComplete(object sender, EventArgs e)
     {
-        Game.TransitionComplete -= new EventHandler(Game_TransitionComplete);
+        Game.TransitionComplete -= Game_TransitionComplete;
         
         // Credits already won by the last spin, before the double result is added.
         double CurrWinnings = CurrentSlot.LastSpin.AllWinnings().SumResource("Credits");

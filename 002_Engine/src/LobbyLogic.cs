@@ -88,11 +88,11 @@ public class LobbyLogic : MonoBehaviour
         // from earlier scenes, are destroyed so TransitionToSlot writes to the only one the slot
         // scene can find.
         UnityEngine.Object[] loadTargets = UnityEngine.Object.FindObjectsOfType(typeof(LoadTarget));
-        foreach (UnityEngine.Object l in loadTargets)
+        foreach (UnityEngine.Object loadTarget in loadTargets)
         {
-            if (l != LoadTarget)
+            if (loadTarget != LoadTarget)
             {
-                Destroy(((LoadTarget)l).gameObject);
+                Destroy(((LoadTarget)loadTarget).gameObject);
             }
         }
 
@@ -354,15 +354,15 @@ public class LobbyLogic : MonoBehaviour
             card.OnPlayClicked += CardPlayClicked;
         }
 
-        this.NetworkIssuesDialog.OnClose += new System.Action(NetworkIssuesDialog_OnClose);
-        this.PurchaseButton.OnClick += new System.Action(PurchaseButton_OnClick);
-        this.CollectButton.OnClick += new System.Action(CollectButton_OnClick);
-        this.WatchButton.OnClick += new System.Action(WatchButton_OnClick);
-        this.EarnButton.OnClick += new System.Action(EarnButton_OnClick);
-        this.InviteFriendsButton.OnClick += new System.Action(InviteFriendsButton_OnClick);
+        this.NetworkIssuesDialog.OnClose += NetworkIssuesDialog_OnClose;
+        this.PurchaseButton.OnClick += PurchaseButton_OnClick;
+        this.CollectButton.OnClick += CollectButton_OnClick;
+        this.WatchButton.OnClick += WatchButton_OnClick;
+        this.EarnButton.OnClick += EarnButton_OnClick;
+        this.InviteFriendsButton.OnClick += InviteFriendsButton_OnClick;
 
-        this.FBViralDialog.OnClose += new System.Action(FBViralDialog_OnClose);
-        this.FBViralDialog.OnCreditGrant += new System.Action(FBViralDialog_OnCreditGrant);
+        this.FBViralDialog.OnClose += FBViralDialog_OnClose;
+        this.FBViralDialog.OnCreditGrant += FBViralDialog_OnCreditGrant;
 
         this.Credits = UserManager.Instance.User.Credits;
         this.LevelUI.Exp = UserManager.Instance.User.Exp;
@@ -371,15 +371,15 @@ public class LobbyLogic : MonoBehaviour
         this.PurchaseDialog = (PurchaseDialog)FindObjectOfType(typeof(PurchaseDialog));
         if (this.PurchaseDialog != null)
         {
-            this.PurchaseDialog.OnPurchaseComplete += new System.EventHandler(PurchaseDialog_OnPurchaseComplete);
-            this.PurchaseDialog.OnClose += new System.EventHandler(PurchaseDialog_OnClose);
+            this.PurchaseDialog.OnPurchaseComplete += PurchaseDialog_OnPurchaseComplete;
+            this.PurchaseDialog.OnClose += PurchaseDialog_OnClose;
             // Items bought but not yet credited are consumed as soon as the dialog is found.
             this.PurchaseDialog.ConsumeLeftoverItems();
         }
 
         CollectDialog = (CollectBonusDialog)FindObjectOfType(typeof(CollectBonusDialog));
-        CollectDialog.OnClose += new System.Action(CollectDialog_OnClose);
-        CollectDialog.OnCollect += new System.Action(CollectDialog_OnCollect);
+        CollectDialog.OnClose += CollectDialog_OnClose;
+        CollectDialog.OnCollect += CollectDialog_OnCollect;
 
         if (NextLobbyButton != null)
         {
@@ -391,23 +391,23 @@ public class LobbyLogic : MonoBehaviour
             LastLobbyButton.OnClick += LastLobbyButton_OnClick;
         }
 
-        UI.OnRewardRedeemed += new Action<string>(UI_OnRewardRedeemed);
-        UI.OnQuestCompleteDialogOpen += new Action(UI_OnQuestCompleteDialogOpen);
-        UI.OnDialogBlockComplete += new Action(UI_OnDialogBlockComplete);
+        UI.OnRewardRedeemed += UI_OnRewardRedeemed;
+        UI.OnQuestCompleteDialogOpen += UI_OnQuestCompleteDialogOpen;
+        UI.OnDialogBlockComplete += UI_OnDialogBlockComplete;
 
-        QuestButton.OnClick += new Action(QuestButton_OnClick);
-        QuestDialog.OnClose += new Action(QuestDialog_OnClose);
+        QuestButton.OnClick += QuestButton_OnClick;
+        QuestDialog.OnClose += QuestDialog_OnClose;
 
-        RedeemedCreditsDialog.OnClose += new Action(RedeemedCreditsDialog_OnClose);
+        RedeemedCreditsDialog.OnClose += RedeemedCreditsDialog_OnClose;
 
-        WatchToEarnDialog.OnClose += new Action(WatchToEarnDialog_OnClose);
+        WatchToEarnDialog.OnClose += WatchToEarnDialog_OnClose;
 
-        LeaderboardButton.OnClick += new Action(LeaderboardButton_OnClick);
+        LeaderboardButton.OnClick += LeaderboardButton_OnClick;
 
-        AdManager.Instance.OnCreditsRedeemed += new Action<float>(Ads_OnCreditsRedeemed);
-        AdManager.Instance.OnSaleClicked += new Action<string>(Ads_OnSaleClicked);
+        AdManager.Instance.OnCreditsRedeemed += Ads_OnCreditsRedeemed;
+        AdManager.Instance.OnSaleClicked += Ads_OnSaleClicked;
 
-        OffersButton.OnClick += new Action(OffersButton_OnClick);
+        OffersButton.OnClick += OffersButton_OnClick;
 
         UserManager.Instance.CheckForCompleteQuests();
     }
@@ -459,10 +459,10 @@ public class LobbyLogic : MonoBehaviour
         EarnButtonNotif.Trigger();
     }
 
-    void Ads_OnCreditsRedeemed(float obj)
+    void Ads_OnCreditsRedeemed(float amount)
     {
         ModalBG.gameObject.SetActive(true);
-        RedeemedCreditsDialog.Open(obj);
+        RedeemedCreditsDialog.Open(amount);
     }
 
     void UI_OnDialogBlockComplete()
@@ -618,30 +618,30 @@ public class LobbyLogic : MonoBehaviour
     /// </summary>
     void OnDisable()
     {
-        this.PurchaseDialog.OnPurchaseComplete -= new System.EventHandler(PurchaseDialog_OnPurchaseComplete);
-        this.PurchaseDialog.OnClose -= new System.EventHandler(PurchaseDialog_OnClose);
+        this.PurchaseDialog.OnPurchaseComplete -= PurchaseDialog_OnPurchaseComplete;
+        this.PurchaseDialog.OnClose -= PurchaseDialog_OnClose;
 
-        this.FBViralDialog.OnClose -= new System.Action(FBViralDialog_OnClose);
-        this.FBViralDialog.OnCreditGrant -= new System.Action(FBViralDialog_OnCreditGrant);
+        this.FBViralDialog.OnClose -= FBViralDialog_OnClose;
+        this.FBViralDialog.OnCreditGrant -= FBViralDialog_OnCreditGrant;
 
-        QuestDialog.OnClose -= new Action(QuestDialog_OnClose);
+        QuestDialog.OnClose -= QuestDialog_OnClose;
 
-        UI.OnQuestCompleteDialogOpen -= new Action(UI_OnQuestCompleteDialogOpen);
-        UI.OnDialogBlockComplete -= new Action(UI_OnDialogBlockComplete);
+        UI.OnQuestCompleteDialogOpen -= UI_OnQuestCompleteDialogOpen;
+        UI.OnDialogBlockComplete -= UI_OnDialogBlockComplete;
 
-        CollectDialog.OnClose -= new System.Action(CollectDialog_OnClose);
-        CollectDialog.OnCollect -= new System.Action(CollectDialog_OnCollect);
+        CollectDialog.OnClose -= CollectDialog_OnClose;
+        CollectDialog.OnCollect -= CollectDialog_OnCollect;
 
-        RedeemedCreditsDialog.OnClose -= new Action(RedeemedCreditsDialog_OnClose);
+        RedeemedCreditsDialog.OnClose -= RedeemedCreditsDialog_OnClose;
 
-        WatchToEarnDialog.OnClose -= new Action(WatchToEarnDialog_OnClose);
+        WatchToEarnDialog.OnClose -= WatchToEarnDialog_OnClose;
 
-        UI.OnRewardRedeemed -= new Action<string>(UI_OnRewardRedeemed);
+        UI.OnRewardRedeemed -= UI_OnRewardRedeemed;
 
-        AdManager.Instance.OnCreditsRedeemed -= new Action<float>(Ads_OnCreditsRedeemed);
-        AdManager.Instance.OnSaleClicked -= new Action<string>(Ads_OnSaleClicked);
+        AdManager.Instance.OnCreditsRedeemed -= Ads_OnCreditsRedeemed;
+        AdManager.Instance.OnSaleClicked -= Ads_OnSaleClicked;
 
-        RedeemedCreditsDialog.OnClose -= new Action(RedeemedCreditsDialog_OnClose);
+        RedeemedCreditsDialog.OnClose -= RedeemedCreditsDialog_OnClose;
 
         if (EarnDoinkerLoop != null)
         {

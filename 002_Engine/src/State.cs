@@ -172,8 +172,8 @@ public class IdleGameState : SlotsGameState
 	public override void EnterState()
 	{
 		View.DragModeEnabled = true;
-		View.OnSpin += new System.EventHandler(UIBridge_Spin);
-		GameLogic.OnDoubleOrNothing += new System.Action(TriggerDoubleOrNothing);
+		View.OnSpin += UIBridge_Spin;
+		GameLogic.OnDoubleOrNothing += TriggerDoubleOrNothing;
         
         // If no buff, allow secondary UI
         if(UserManager.Instance.User.BuffManager.GetValidActiveBuffs(SlotMachine.Config.Name, SlotMachine.Config.BetResource).Find(b => b is MeltingStickySymbolBuff) == null)
@@ -184,10 +184,10 @@ public class IdleGameState : SlotsGameState
 	
 	public override void ExitState()
 	{
-		// Removing with a new delegate still works, because delegates with the same target and
+		// Removing by the method still works, because delegates with the same target and
 		// method are equal.
-		View.OnSpin -= new System.EventHandler(UIBridge_Spin);
-		GameLogic.OnDoubleOrNothing -= new System.Action(TriggerDoubleOrNothing);
+		View.OnSpin -= UIBridge_Spin;
+		GameLogic.OnDoubleOrNothing -= TriggerDoubleOrNothing;
 		GameLogic.SecondaryUIEnabled = false;
 		base.ExitState();
 	} 
@@ -212,12 +212,12 @@ public class SpinningGameState : SlotsGameState
 		View.DragModeEnabled = false;
 		GameLogic.LockSpinButton(0.2f);
     		GameLogic.ToggleDoubleOrNothing(false);
-		View.OnSpin += new System.EventHandler(UIBridge_Spin);
-		View.OnReelTouched += new System.EventHandler<ReelTouchedEventArgs>(UIBridge_ReelTouched);
+		View.OnSpin += UIBridge_Spin;
+		View.OnReelTouched += UIBridge_ReelTouched;
 		
 		// The first reel stop is scheduled before the spin result exists. StopSpinningGameState
 		// sets the later timings.
-		View.AddTimerEntry(SlotMachine.Config.SpinTimeBeforeFirstStop, new System.Action(TimerComplete));
+		View.AddTimerEntry(SlotMachine.Config.SpinTimeBeforeFirstStop, TimerComplete);
 		View.StartSpinningAllReels();
 		View.SpinningStarted();
 		
@@ -304,8 +304,8 @@ public class SpinningGameState : SlotsGameState
 
 	public override void ExitState()
 	{
-		View.OnSpin -= new System.EventHandler(UIBridge_Spin);
-		View.OnReelTouched -= new System.EventHandler<ReelTouchedEventArgs>(UIBridge_ReelTouched);
+		View.OnSpin -= UIBridge_Spin;
+		View.OnReelTouched -= UIBridge_ReelTouched;
 		base.ExitState();
 	}
 
@@ -351,9 +351,9 @@ public class StopSpinningGameState : SlotsGameState
 		
 	public override void EnterState()
 	{
-		View.OnSpinComplete += new System.EventHandler<SpinCompleteEventArgs>(UIBridge_OnSpinComplete);
-		View.OnReelTouched += new System.EventHandler<ReelTouchedEventArgs>(UIBridge_OnReelTouched);
-		View.OnSpin += new System.EventHandler(View_OnSpin);
+		View.OnSpinComplete += UIBridge_OnSpinComplete;
+		View.OnReelTouched += UIBridge_OnReelTouched;
+		View.OnSpin += View_OnSpin;
 		
 		SlotMachine.Config.ResetSymbolHitCounts();	
 		
@@ -448,9 +448,9 @@ public class StopSpinningGameState : SlotsGameState
 	
 	public override void ExitState()
 	{
-		View.OnSpin -= new System.EventHandler(View_OnSpin);
-		View.OnSpinComplete -= new System.EventHandler<SpinCompleteEventArgs>(UIBridge_OnSpinComplete);
-		View.OnReelTouched -= new System.EventHandler<ReelTouchedEventArgs>(UIBridge_OnReelTouched);
+		View.OnSpin -= View_OnSpin;
+		View.OnSpinComplete -= UIBridge_OnSpinComplete;
+		View.OnReelTouched -= UIBridge_OnReelTouched;
 		base.ExitState();
 	}
 
@@ -542,13 +542,13 @@ public class WaitGameState : SlotsGameState
 	public override void EnterState()
 	{
 		base.EnterState();
-		View.OnWaitComplete += new System.EventHandler(StateMachine_OnWaitComplete);
+		View.OnWaitComplete += StateMachine_OnWaitComplete;
 	}
 	
 	void StateMachine_OnWaitComplete(object sender, System.EventArgs e)
 	{
 		// Unsubscribed first so a later wait-complete event cannot move the game on a second time.
-		View.OnWaitComplete -= new System.EventHandler(StateMachine_OnWaitComplete);
+		View.OnWaitComplete -= StateMachine_OnWaitComplete;
 		StateMachine.TransitionTo(Next);
 	}
 }
