@@ -75,18 +75,18 @@ public class WheelGameState : BonusState
 
         double total = 0;
 
-        List<Resource> r = new List<Resource>();
+        List<Resource> winnings = new List<Resource>();
 
         foreach (WheelResult wheelResult in results)
         {
             total += wheelResult.Winning * UserManager.Instance.User.BetAmount;
-            r.Add(new Resource() { Name = "Credits", Count = wheelResult.Winning * UserManager.Instance.User.BetAmount });
+            winnings.Add(new Resource() { Name = "Credits", Count = wheelResult.Winning * UserManager.Instance.User.BetAmount });
         }
 
-        ((StateMachine as BonusStateMachine).TotalWinnings) = total;
+        (StateMachine as BonusStateMachine).TotalWinnings = total;
 
-        User.UpdateResources(r);
-        User.DrainWinPoints(r);
+        User.UpdateResources(winnings);
+        User.DrainWinPoints(winnings);
         User.GetResource("Bonus").Count = 0;
         User.GetResource("EndBonus").Count = 0;
 
@@ -359,7 +359,7 @@ public class ResultHiLoState : BonusState
             User.UpdateResource(new Resource() { Name = "Credits", Count = winnings });
             UserManager.Instance.SetQuestResource((Machine as HiLoBonusMachine).Config.Name + "_Hilo_Consecutive_Wins", 1, true);
 
-            ((StateMachine as BonusStateMachine).TotalWinnings) = winnings;
+            (StateMachine as BonusStateMachine).TotalWinnings = winnings;
             (View as HiLoBonusView).GameOver(winnings);
         }
     }
@@ -396,9 +396,9 @@ public class DoubleOrNothingChoiceState : BonusState
         }
     }
 
-    void DoubleOrNothingChoiceState_OnAction(DoubleOrNothingAction obj)
+    void DoubleOrNothingChoiceState_OnAction(DoubleOrNothingAction action)
     {
-        StateMachine.TransitionTo(new DoubleOrNothingResultState(obj, currentWinnings, startingWinnings, betNumber));
+        StateMachine.TransitionTo(new DoubleOrNothingResultState(action, currentWinnings, startingWinnings, betNumber));
     }
 
     public override void ExitState()

@@ -255,7 +255,7 @@ public class SpinningGameState : SlotsGameState
             {
                 if(buff is MeltingStickySymbolBuff)
                 {
-                    stickies.Add(((StickySymbolBuff)buff));
+                    stickies.Add((StickySymbolBuff)buff);
                 }
             }
             
@@ -369,7 +369,7 @@ public class StopSpinningGameState : SlotsGameState
 		{
             // Copied so each lambda keeps its own reel index instead of the shared loop variable.
             int curIndex = i;
-			if (!(InstantStops.Contains(curIndex)))
+			if (!InstantStops.Contains(curIndex))
 			{
                 
 				// Each anticipated reel is highlighted and delayed by an extra gap. The build-up
@@ -408,9 +408,9 @@ public class StopSpinningGameState : SlotsGameState
             {
                 anticipateReel = true;
             }
-            List<UnityEngine.Vector2> antSymbs = LastSpin.Result.AnticipatingSymbols.FindAll(v => v.x == i);
+            List<UnityEngine.Vector2> anticipatingPositions = LastSpin.Result.AnticipatingSymbols.FindAll(v => v.x == i);
             List<int> antSymbols = new List<int>();
-            foreach(UnityEngine.Vector2 v in antSymbs)
+            foreach(UnityEngine.Vector2 v in anticipatingPositions)
             {
                 if(!antSymbols.Contains(Convert.ToInt32(v.y)))
                 {
