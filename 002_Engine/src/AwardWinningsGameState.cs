@@ -228,7 +228,7 @@ public class AwardWinningsGameState : SlotsGameState
 		}
 		if(swaps.Count > 0)
 		{
-			ret.Add((new SwapSymbolAnimation(swaps)));
+			ret.Add(new SwapSymbolAnimation(swaps));
 		}
 		
 		// And finally, big wins/winning lines.
@@ -397,7 +397,7 @@ public class AwardWinningsGameState : SlotsGameState
 			// Losing spins get a short pause only while spinning automatically.
 			if(Autospinning || this.StateMachine is AutoSpinSlotsStateMachine)
 			{
-				ret.Add((new SpacerAnimation(0.4f)));
+				ret.Add(new SpacerAnimation(0.4f));
 			}
 		}
 		

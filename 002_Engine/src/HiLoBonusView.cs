@@ -257,11 +257,11 @@ public class HiLoBonusView : ScreenBehavior, IBonusView, IHiLoBonusView
   /// </summary>
   public void GameOver(double amount)
   {
-    Tweener greenTween = HOTween.To(RewardAmounts[CurrentReward].GetComponentInChildren<tk2dTextMesh>(), 0.5f, new TweenParms().Prop("scale", new Vector3(20,20,20), false).Loops(4));
-    greenTween.loopType = LoopType.Yoyo;
+    Tweener pulseTween = HOTween.To(RewardAmounts[CurrentReward].GetComponentInChildren<tk2dTextMesh>(), 0.5f, new TweenParms().Prop("scale", new Vector3(20,20,20), false).Loops(4));
+    pulseTween.loopType = LoopType.Yoyo;
 
     Sequence seq = new Sequence();
-    seq.Append(greenTween);
+    seq.Append(pulseTween);
     seq.AppendInterval(1.5f);
     seq.AppendCallback(() =>
     {
