@@ -151,8 +151,8 @@ public class BigWin : MonoBehaviour
             // These hold the sprites that get the final fade. They are reassigned below when the
             // win steps up to Mega or Epic. The delegates read them at the end of the run, so they
             // see the last assigned sprite.
-            tk2dSprite endingFade1 = Big;
-            tk2dSprite endingFade2 = Win;
+            tk2dSprite endingFadeTier = Big;
+            tk2dSprite endingFadeWin = Win;
 
             // Show big, win text
             animation.Insert(0, HOTween.To(Win.gameObject.transform, animationTime, new TweenParms().Prop("localPosition", new Vector3(65, Win.gameObject.transform.localPosition.y, Win.gameObject.transform.localPosition.z)).Ease(EaseType.Linear)));
@@ -245,7 +245,7 @@ public class BigWin : MonoBehaviour
                 animation.Insert(timeOfMegaWinSwitch + animationTime + stayTime, HOTween.To(Mega.gameObject.transform, stayTime, new TweenParms().Prop("localPosition", new Vector3(-70, Mega.gameObject.transform.localPosition.y, Mega.gameObject.transform.localPosition.z)).Ease(EaseType.Linear)));
 
                 // Mega replaces Big as the sprite faded at the end.
-                endingFade1 = Mega;
+                endingFadeTier = Mega;
             }
 
             if (type == BigWinType.EpicWin)
@@ -284,17 +284,17 @@ public class BigWin : MonoBehaviour
                 animation.Insert(timeOfEpicWinSwitch + animationTime + stayTime, HOTween.To(Win.gameObject.transform, stayTime, new TweenParms().Prop("localPosition", new Vector3(92, Win.gameObject.transform.localPosition.y, Win.gameObject.transform.localPosition.z)).Ease(EaseType.Linear)));
                 animation.Insert(timeOfEpicWinSwitch + animationTime + stayTime, HOTween.To(Epic.gameObject.transform, stayTime, new TweenParms().Prop("localPosition", new Vector3(-75, Epic.gameObject.transform.localPosition.y, Epic.gameObject.transform.localPosition.z)).Ease(EaseType.Linear)));
 
-                endingFade1 = Epic;
+                endingFadeTier = Epic;
             }
 
             // Shutdown all animations
-            animation.Insert(time - (animationTime * 2), HOTween.To(endingFade1, animationTime, "color", new Color(1, 1, 1, 0)));
-            animation.Insert(time - (animationTime * 2), HOTween.To(endingFade2, animationTime, "color", new Color(1, 1, 1, 0)));
+            animation.Insert(time - (animationTime * 2), HOTween.To(endingFadeTier, animationTime, "color", new Color(1, 1, 1, 0)));
+            animation.Insert(time - (animationTime * 2), HOTween.To(endingFadeWin, animationTime, "color", new Color(1, 1, 1, 0)));
 
             animation.AppendCallback(delegate
             {
-                endingFade1.gameObject.SetActive(false);
-                endingFade2.gameObject.SetActive(false);
+                endingFadeTier.gameObject.SetActive(false);
+                endingFadeWin.gameObject.SetActive(false);
             });
         }
 

@@ -240,11 +240,11 @@ public class LevelUI : MonoBehaviour {
 			SmallDiamondGlow.color = new Color(1f, 1f, 1f, value);
 			
 			// Diamonds scale from 1 at alpha 0 up to 1.5 at alpha 1.
-			float ss = 1f+diamondAlpha*0.5f;
-			LargeDiamond.transform.localScale = new Vector3(ss, ss, ss);
-			LargeDiamondGlow.transform.localScale = new Vector3(ss, ss, ss);
-			SmallDiamond.transform.localScale = new Vector3(ss, ss, ss);
-			SmallDiamondGlow.transform.localScale = new Vector3(ss, ss, ss);
+			float scale = 1f+diamondAlpha*0.5f;
+			LargeDiamond.transform.localScale = new Vector3(scale, scale, scale);
+			LargeDiamondGlow.transform.localScale = new Vector3(scale, scale, scale);
+			SmallDiamond.transform.localScale = new Vector3(scale, scale, scale);
+			SmallDiamondGlow.transform.localScale = new Vector3(scale, scale, scale);
 		}
 	}
 	
@@ -302,20 +302,20 @@ public class LevelUI : MonoBehaviour {
 				LevelTens.gameObject.SetActive(false);
 				LevelOnes.gameObject.SetActive(false);
 			} else if (lp.Level.LevelNum < 100){
-				int num = lp.Level.LevelNum / 10;
-				LevelHundreds.SetSprite("text_" + num);
-				num = lp.Level.LevelNum % 10;
-				LevelTens.SetSprite("text_" + num);
+				int digit = lp.Level.LevelNum / 10;
+				LevelHundreds.SetSprite("text_" + digit);
+				digit = lp.Level.LevelNum % 10;
+				LevelTens.SetSprite("text_" + digit);
 				LevelHundreds.gameObject.SetActive(true);
 				LevelTens.gameObject.SetActive(true);
 				LevelOnes.gameObject.SetActive(false);
 			} else {
-				int num = lp.Level.LevelNum / 100;
-				LevelHundreds.SetSprite("text_" + num);
-				num = (lp.Level.LevelNum % 100) / 10;
-				LevelTens.SetSprite("text_" + num);
-				num = lp.Level.LevelNum % 10;
-				LevelOnes.SetSprite("text_" + num);
+				int digit = lp.Level.LevelNum / 100;
+				LevelHundreds.SetSprite("text_" + digit);
+				digit = (lp.Level.LevelNum % 100) / 10;
+				LevelTens.SetSprite("text_" + digit);
+				digit = lp.Level.LevelNum % 10;
+				LevelOnes.SetSprite("text_" + digit);
 				LevelHundreds.gameObject.SetActive(true);
 				LevelTens.gameObject.SetActive(true);
 				LevelOnes.gameObject.SetActive(true);

@@ -34,20 +34,20 @@ public class LobbyLevelUI : MonoBehaviour {
 				LevelTens.gameObject.SetActive(false);
 				LevelOnes.gameObject.SetActive(false);
 			} else if (lp.Level.LevelNum < 100){
-				int num = lp.Level.LevelNum / 10;
-				LevelHundreds.SetSprite("text_" + num);
-				num = lp.Level.LevelNum % 10;
-				LevelTens.SetSprite("text_" + num);
+				int digit = lp.Level.LevelNum / 10;
+				LevelHundreds.SetSprite("text_" + digit);
+				digit = lp.Level.LevelNum % 10;
+				LevelTens.SetSprite("text_" + digit);
 				LevelHundreds.gameObject.SetActive(true);
 				LevelTens.gameObject.SetActive(true);
 				LevelOnes.gameObject.SetActive(false);
 			} else {
-				int num = lp.Level.LevelNum / 100;
-				LevelHundreds.SetSprite("text_" + num);
-				num = (lp.Level.LevelNum % 100) / 10;
-				LevelTens.SetSprite("text_" + num);
-				num = lp.Level.LevelNum % 10;
-				LevelOnes.SetSprite("text_" + num);
+				int digit = lp.Level.LevelNum / 100;
+				LevelHundreds.SetSprite("text_" + digit);
+				digit = (lp.Level.LevelNum % 100) / 10;
+				LevelTens.SetSprite("text_" + digit);
+				digit = lp.Level.LevelNum % 10;
+				LevelOnes.SetSprite("text_" + digit);
 				LevelHundreds.gameObject.SetActive(true);
 				LevelTens.gameObject.SetActive(true);
 				LevelOnes.gameObject.SetActive(true);

@@ -44,15 +44,15 @@ public class WheelSpinner : MonoBehaviour
 			float numAngle = (i * 20);
 			float radAngle = (numAngle / 180) * Mathf.PI;
 
-			tk2dTextMesh item = Instantiate(NumberPrefab, Vector3.zero, Quaternion.identity) as tk2dTextMesh;
-			item.transform.parent = transform;
-			item.transform.localPosition = new Vector3(Mathf.Cos(radAngle) * textUnitRadius, Mathf.Sin(radAngle) * textUnitRadius, -.1f);
-			item.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, numAngle));
+			tk2dTextMesh number = Instantiate(NumberPrefab, Vector3.zero, Quaternion.identity) as tk2dTextMesh;
+			number.transform.parent = transform;
+			number.transform.localPosition = new Vector3(Mathf.Cos(radAngle) * textUnitRadius, Mathf.Sin(radAngle) * textUnitRadius, -.1f);
+			number.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, numAngle));
 			// i % 9 repeats 1 to 9, so labels i and i+9 show the same digit half a turn apart.
-			item.text = ((i % 9) + 1).ToString();
-			item.Commit();
+			number.text = ((i % 9) + 1).ToString();
+			number.Commit();
 			
-			Numbers.Add(item);
+			Numbers.Add(number);
 		}
 		
 		Tweener tween = HOTween.To(SpinDoinker.transform, .5f, new TweenParms().Prop("localPosition", new Vector3 (50, 0, 0), true).Loops(-1));
