@@ -102,7 +102,7 @@ public class PickRandomBonusView : ScreenBehavior, IBonusView, IPickRandomBonusV
       result.transform.localPosition = new Vector3(item.transform.localPosition.x, item.transform.localPosition.y, item.transform.localPosition.z + 1.0f);
       TempAssets.Add(result);
 
-      Color temp, transparent;
+      Color flash, transparent;
       if (res.Name == "Credits")
       {
         result.GetComponentInChildren<tk2dTextMesh>().text = res.Count.ToString();
@@ -110,7 +110,7 @@ public class PickRandomBonusView : ScreenBehavior, IBonusView, IPickRandomBonusV
         SlotsAudioManager.Instance.Play(Resources.Load("Audio/AdventureSlots_Pot_Coin") as AudioClip, 1, 0, -1);
         WinSoFar += res.Count;
 
-        temp = new Color(0f, 1f, 0f);
+        flash = new Color(0f, 1f, 0f);
         transparent = new Color(0f, 1f, 0f, 0f);
       }
       else if (res.Name == "EndBonus")
@@ -120,13 +120,13 @@ public class PickRandomBonusView : ScreenBehavior, IBonusView, IPickRandomBonusV
         SlotsAudioManager.Instance.Play(Resources.Load("Audio/AdventureSlots_Pot_Skull") as AudioClip, 1, 0, -1);
         FailImages.Add(result);
 
-        temp = new Color(1f, 0f, 0f);
+        flash = new Color(1f, 0f, 0f);
         transparent = new Color(1f, 0f, 0f, 0f);
       }
       else
       {
         transparent = new Color(1f, 1f, 1f);
-        temp = transparent;
+        flash = transparent;
       }
       result.GetComponentInChildren<tk2dTextMesh>().Commit();
       result.transform.localScale = new Vector3(RewardScale, RewardScale, RewardScale);
@@ -134,7 +134,7 @@ public class PickRandomBonusView : ScreenBehavior, IBonusView, IPickRandomBonusV
 
       Sequence sequence = new Sequence();
 
-      sequence.Append(HOTween.To(item.GetComponent<tk2dSprite>(), 0.2f, new TweenParms().Prop("color", temp)));
+      sequence.Append(HOTween.To(item.GetComponent<tk2dSprite>(), 0.2f, new TweenParms().Prop("color", flash)));
       sequence.Append(HOTween.To(item.GetComponent<tk2dSprite>(), 0.5f, new TweenParms().Prop("color", transparent)));
       sequence.AppendCallback(() =>
       {
