@@ -182,14 +182,14 @@ public class PlayingGameState : GameState
         }
 
         Game.TransitionComplete += FreeSpin_TransitionComplete;
-        Game.TransitionMidway += Game_TransitionMidway2;
+        Game.TransitionMidway += FreeSpin_TransitionMidway;
 
         StatsManager.Instance.FTUEFreeSpin();
     }
 
-    void Game_TransitionMidway2(object sender, System.EventArgs e)
+    void FreeSpin_TransitionMidway(object sender, System.EventArgs e)
     {
-        Game.TransitionMidway -= Game_TransitionMidway2;
+        Game.TransitionMidway -= FreeSpin_TransitionMidway;
         // The count is read at the midway point, while the screen is covered, so the display
         // appears already filled in.
         Game.UI.ShowFreeSpinCount(Convert.ToInt32(UserManager.Instance.User.GetResource("FreeSpin").Count));

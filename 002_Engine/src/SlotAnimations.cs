@@ -252,11 +252,11 @@ public class ShiftReelsAnimation : SlotAnimation
         CanLoop = false;
         Duration = 0f;
         
-        foreach(int val in shifts)
+        foreach(int shift in shifts)
         {
             // The longest shift, in either direction, sets the duration. Example: shifts {2, -3,
             // 1} give 3 seconds.
-            if(Math.Abs(val) > Duration) Duration = Math.Abs(val);
+            if(Math.Abs(shift) > Duration) Duration = Math.Abs(shift);
         }
         
         UILockTime = Duration;
