@@ -247,8 +247,8 @@ public class FriendRow {
 		}
 	}
 
-	void DisplayedRow_OnSelectionChanged (bool obj)
+	void DisplayedRow_OnSelectionChanged (bool selected)
 	{
-		Selected = obj;
+		Selected = selected;
 	}
 }
