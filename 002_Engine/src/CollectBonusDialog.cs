@@ -42,7 +42,7 @@ public class CollectBonusDialog : MonoBehaviour {
 		Content.SetActive(true);
 		
 		// Only the count without the flag is shown; the flagged count is used just for stats.
-		TotalFriends.text = (TangoManager.Instance.GetFriendCount(false)).ToString();
+		TotalFriends.text = TangoManager.Instance.GetFriendCount(false).ToString();
 		TotalFriends.Commit();
 		
 		BaseBonus.text = Util.CreditFormat(UserManager.Instance.User.Level.DailyBonus);
@@ -57,15 +57,15 @@ public class CollectBonusDialog : MonoBehaviour {
 		TotalBonus.Commit();
 		
 		// TANGO STATS
-		double count = TangoManager.Instance.GetFriendCount(true);
-		double count2 = TangoManager.Instance.GetFriendCount(false);
+		double tangoFriends = TangoManager.Instance.GetFriendCount(true);
+		double appFriends = TangoManager.Instance.GetFriendCount(false);
 		StatsManager.Instance.TangoLogEvent("tangoCoinBonusDialogView",
             new System.Collections.Generic.Dictionary<string, object>() {
 				{"playerLevel", UserManager.Instance.User.Level.LevelNum.ToString()},
 				{"userID", UserManager.Instance.User.UserID},
-                {"currentAppFriends", count2.ToString()},
-				{"currentNonAppFriends", (count-count2).ToString()},
-				{"currentTangoFriends", count.ToString()}
+                {"currentAppFriends", appFriends.ToString()},
+				{"currentNonAppFriends", (tangoFriends-appFriends).ToString()},
+				{"currentTangoFriends", tangoFriends.ToString()}
             });
 	}
 	
