@@ -16,8 +16,8 @@ public class LobbyLoaderLogic : MonoBehaviour
         LoadCam.transparencySortMode = TransparencySortMode.Orthographic;
         // Hides the UILogic camera so only LoadCam renders during loading. If no UILogic exists,
         // this line throws.
-        UILogic a = (UILogic)GameObject.FindObjectOfType(typeof(UILogic));
-        a.Camera.gameObject.SetActive(false);
+        UILogic ui = (UILogic)GameObject.FindObjectOfType(typeof(UILogic));
+        ui.Camera.gameObject.SetActive(false);
         // The scene name is "Lobby" followed by the user's CurrentLobby value.
         Async = Application.LoadLevelAsync("Lobby" + UserManager.Instance.User.CurrentLobby);
     }
