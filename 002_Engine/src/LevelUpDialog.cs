@@ -21,10 +21,6 @@ public class LevelUpDialog : MonoBehaviour
     public event EventHandler OnGotoMap;
 
     public event Action OnGotoNewMachine;
-    /// <summary>
-    /// Not read or written by the code in this class.
-    /// </summary>
-    private static Dictionary<string, int> gp;
 
     void Start()
     {
