@@ -17,11 +17,11 @@ public class PreLobbyLogic : MonoBehaviour {
 		LoadCam.transparencySortMode = TransparencySortMode.Orthographic ;
 		
 		// Hacky here to toggle between portrait and landscape to get Android to tell us exactly where it is.
-		var dev = Input.deviceOrientation ;
+		var orientation = Input.deviceOrientation ;
 		// Forcing landscape briefly and then restoring autorotation makes Android report its real
 		// orientation; only landscape stays allowed.
-		if( dev == DeviceOrientation.Portrait || dev == DeviceOrientation.PortraitUpsideDown ||
-			dev == DeviceOrientation.FaceUp || dev == DeviceOrientation.FaceDown )
+		if( orientation == DeviceOrientation.Portrait || orientation == DeviceOrientation.PortraitUpsideDown ||
+			orientation == DeviceOrientation.FaceUp || orientation == DeviceOrientation.FaceDown )
 		{
 			Screen.orientation = ScreenOrientation.LandscapeLeft ;
 			yield return new WaitForSeconds(.5f) ;
