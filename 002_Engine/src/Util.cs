@@ -26,18 +26,18 @@ class Util
     //Converts 1000 to 1,000.  Can round to 1K if necessary.
     public static string CreditFormat(double value, bool roundToThousands = false, bool roundToMillions = false, DecimalFormat decimalFormat = DecimalFormat.OptionalDecimals)
     {
-        string tempMod = string.Empty;
+        string suffix = string.Empty;
 
         // Only values strictly above the threshold are scaled, so exactly 1000000 stays
         // "1,000,000" rather than "1M", and 1500000 becomes "1.50M" when decimals are shown.
         if (roundToMillions && value > 1000000)
         {
-            tempMod = "M";
+            suffix = "M";
             value = value / 1000000;
         }
         else if (roundToThousands && value > 1000)
         {
-            tempMod = "K";
+            suffix = "K";
             value = value / 1000;
         }
 
@@ -67,9 +67,9 @@ class Util
 
         if (!showDecimal)
         {
-            return string.Format("{0:#,###0}{1}", value, tempMod);
+            return string.Format("{0:#,###0}{1}", value, suffix);
         }
-        return string.Format("{0:#,###0.00}{1}", value, tempMod);
+        return string.Format("{0:#,###0.00}{1}", value, suffix);
     }
 
     #region Timezone Functions
